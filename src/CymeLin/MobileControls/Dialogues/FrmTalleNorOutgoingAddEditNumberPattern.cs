@@ -1,0 +1,10 @@
+namespace tallenor
+{
+    public class FrmTalleNorOutgoingAddEditNumberPattern : FrmTalleNorInOutAddEditNumberPattern
+    {
+        public FrmTalleNorOutgoingAddEditNumberPattern( TalleNorForm parent)
+            : base(parent, LogDirectionType.directionOut)
+        {
+        }
+    }
+}

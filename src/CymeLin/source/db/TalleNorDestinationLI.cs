@@ -1,0 +1,61 @@
+namespace tallenor
+{
+	using System;
+	using System.Collections;
+
+	public class TalleNorDestinationLI : IComparer
+	{
+		public enum SortOrder
+		{
+			ASC = 1,
+			DESC = -1
+		}
+
+		private string m_name = "";
+		private uint m_destinationID = 0;
+		private int sortOrder = (int)SortOrder.ASC;
+
+		public TalleNorDestinationLI()
+		{
+		}
+
+		public TalleNorDestinationLI(SortOrder sortOrder)
+		{
+			this.sortOrder = (int)sortOrder;
+		}
+		
+		public string Name
+		{
+			get
+			{
+				return m_name;
+			}
+			set
+			{
+				m_name = value;
+			}
+		}
+
+		public override string ToString()
+		{
+			return Name;
+		}
+
+		public uint DestinationID
+		{
+			get
+			{
+				return m_destinationID;
+			}
+			set
+			{
+				m_destinationID = value;
+			}
+		}
+	
+		public int Compare(Object dest1, Object dest2)
+		{
+			return (dest1.ToString().CompareTo(dest2.ToString()) * sortOrder);
+		}
+	}
+}

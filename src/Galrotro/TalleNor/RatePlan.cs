@@ -1,0 +1,9 @@
+namespace tallenor
+{
+	class RatePlanRecordWin
+	{
+		public RatePlanRecordWin()
+		{
+		}
+	}
+}

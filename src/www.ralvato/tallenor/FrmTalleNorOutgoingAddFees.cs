@@ -1,0 +1,12 @@
+namespace tallenor
+{
+	using System.Windows.Forms;
+
+	public class FrmTalleNorOutgoingAddFees : FrmTalleNorInOutAddFees
+	{
+		public FrmTalleNorOutgoingAddFees(TalleNorForm parent)
+				: base(parent, LogDirectionType.directionOut)
+		{
+		}
+	}
+}

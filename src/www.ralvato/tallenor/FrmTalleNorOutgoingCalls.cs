@@ -1,0 +1,14 @@
+namespace tallenor
+{
+	using System.Windows.Forms;
+
+	public class FrmTalleNorOutgoingCalls : FrmTalleNorInOutCalls
+	{
+		// Constructor
+		public FrmTalleNorOutgoingCalls(TalleNorForm parent)
+				: base(parent, LogDirectionType.directionOut)
+		{
+
+		}
+	}
+}
