@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
 using Microsoft.WindowsMobile.Status;
-using Microsoft.WindowsMobile.PocketOutlook.MessageInterception;
 using Microsoft.Win32;
 
 

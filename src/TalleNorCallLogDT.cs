@@ -87,5 +87,9 @@ namespace tallenor
         {
             return false;
         }
+
+        // Pending (throw-away until its issue makes it real)
+        public override void ReadDatabaseTable() { throw new NotImplementedException(); }
+        protected override bool UpdateRecord(System.Data.DataRow dr, IntPtr DbHandle) { throw new NotImplementedException(); }
     }
 }

@@ -87,5 +87,8 @@ namespace tallenor
             return prof1.ToString().CompareTo(prof2.ToString()) * sortOrder;
         }
 
+
+        // Pending (throw-away until its issue makes it real)
+        public static void FillProfileComboBox(System.Windows.Forms.ComboBox cbobx) { throw new NotImplementedException(); }
     } // TalleNorProfileLI
 }

@@ -103,5 +103,10 @@ namespace tallenor
             return true;
         }
 
+
+        // Pending (throw-away until its issue makes it real)
+        public override void ReadDatabaseTable() { throw new NotImplementedException(); }
+        protected override bool AddEmptyRecord(ref long ID, IntPtr DbHandle) { throw new NotImplementedException(); }
+        protected override bool UpdateRecord(DataRow dr, IntPtr DbHandle) { throw new NotImplementedException(); }
     } // TalleNorRolloverDT
 }

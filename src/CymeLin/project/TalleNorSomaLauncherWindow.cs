@@ -272,5 +272,8 @@ namespace tallenor
 				}
 			}
 		}
+
+		// Pending (throw-away until its issue makes it real)
+		public void StartLauncher() { }
 	}
 }

@@ -17,6 +17,7 @@ namespace tallenor
 
 		#region Process
 	
+		[StructLayout(LayoutKind.Sequential)]
 		private sealed class ProcessInfo
 		{
 			public IntPtr hProcess     = IntPtr.Zero; 
@@ -44,6 +45,7 @@ namespace tallenor
 
 		#region ShellExecute
 		
+		[StructLayout(LayoutKind.Sequential)]
 		private sealed class ShellExecuteInfo
 		{
 			public UInt32 cbSize        = 0x3c; 
@@ -92,18 +94,18 @@ namespace tallenor
 					exInfo.nShow = SHOW_NORMAL;
 
 					GCHandle gch_lpFile = GCHandle.Alloc((pszFileName+'\0').ToCharArray(), GCHandleType.Pinned);
-					exInfo.lpFile = (IntPtr)((Int32)gch_lpFile.AddrOfPinnedObject() + 4);
+					exInfo.lpFile = gch_lpFile.AddrOfPinnedObject();
 					
 					GCHandle gch_lpParameters = new GCHandle();
 					if (pszCmdLine != null)
 					{
 						gch_lpParameters = GCHandle.Alloc((pszCmdLine+'\0').ToCharArray(), GCHandleType.Pinned);
-						exInfo.lpParameters = (IntPtr)((Int32)gch_lpParameters.AddrOfPinnedObject() + 4);
+						exInfo.lpParameters = gch_lpParameters.AddrOfPinnedObject();
 					}
 
 					GCHandle gch_lpVerb = new GCHandle();
 					gch_lpVerb = GCHandle.Alloc(("Open"+'\0').ToCharArray(), GCHandleType.Pinned);
-					exInfo.lpVerb = (IntPtr)((Int32)gch_lpVerb.AddrOfPinnedObject() + 4);
+					exInfo.lpVerb = gch_lpVerb.AddrOfPinnedObject();
 
 					blRet = ShellExecuteEx(exInfo);
 

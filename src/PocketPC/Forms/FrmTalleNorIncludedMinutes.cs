@@ -145,7 +145,7 @@ namespace tallenor
         {
             get
             {
-                return (this.DbConn.CurrentProfilesDT);
+                return (DbConn.CurrentProfilesDT);
             }
         }
 

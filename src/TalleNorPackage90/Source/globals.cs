@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-using tallenor.Properties;
 
 #endregion
 
@@ -900,5 +899,8 @@ namespace tallenor
         public static Color ColorDivider { get { return Color.FromArgb(145, 145, 145); } }
 
         #endregion
+
+        // Pending (throw-away until its issue makes it real)
+        public static void addAllPeriodItems(ref ComboBox cbobx, bool p2) { throw new NotImplementedException(); }
     }
 }

@@ -8,7 +8,6 @@ using Microsoft.WindowsCE.Forms;
 #endif
 #endregion S6 using directives
 
-using localhost;
 
 namespace tallenor
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 
 using Microsoft.WindowsCE.Forms;
-using localhost;
 using Microsoft.WindowsMobile.PocketOutlook;
 
 #endregion

@@ -57,5 +57,8 @@ namespace tallenor
 		{
 			return (dest1.ToString().CompareTo(dest2.ToString()) * sortOrder);
 		}
+
+		// Pending (throw-away until its issue makes it real)
+		public static void FillDestinationComboBox(System.Windows.Forms.ComboBox cbobx, uint LocationID, LogDirectionType dir) { throw new NotImplementedException(); }
 	}
 }

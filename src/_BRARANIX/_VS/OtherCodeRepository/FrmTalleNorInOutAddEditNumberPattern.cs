@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Data;
 using Microsoft.WindowsMobile.Status;
 using Microsoft.WindowsMobile.PocketOutlook;
-using Microsoft.WindowsMobile.PocketOutlook.MessageInterception;
 
 namespace tallenor
 {
