@@ -112,6 +112,10 @@ namespace tallenor
                     {
                         DbDllValid = false;
                     }
+                    catch (System.TypeLoadException)    // Mono: library or entry point missing
+                    {
+                        DbDllValid = false;
+                    }
                     m_FileLocation = Marshal.PtrToStringUni(besMarshal);
                 }
                 return m_FileLocation;

@@ -97,58 +97,6 @@ namespace tallenor
 
 	#region issue 4: start, main screen and the controls every screen is built from
 
-	public class TalleNorForm : Form
-	{
-		public virtual void SetMenu(MainMenu men) { }
-		protected virtual void btnRalvato_Click(object sender, EventArgs e) { }
-		public int TopOffset { get { return 0; } }
-		public Rectangle ContentArea { get { return Rectangle.Empty; } }
-		protected bool normalResize;
-		public bool showRalvato { set { } }
-		public bool showAds { set { } }
-	}
-
-	public class TalleNorPanel : Panel { }
-	public class InvisibleArea : Control { }
-	public class TalleNorSizingPanel : Panel { }
-
-	public abstract partial class TalleNorSubForm
-	{
-		private void CalcContentArea() { }
-	}
-
-	public class TalleNorScrollableContainer : Panel
-	{
-		public void CollectControls() { }
-		public void doResize() { }
-		public int InnerWidth { get { return 0; } }
-		public int InnerHeight { get { return 0; } }
-	}
-
-	public class AutoSizeLabel : Label
-	{
-		public bool AutoHeight { set { } }
-	}
-
-	public class TalleNorTextBox : TextBox
-	{
-		public TalleNorValueValidator Validator { set { } }
-	}
-
-	public class TalleNorMultilineCheckBox : CheckBox { }
-
-	public class TalleNorInetLink : TalleNorButton
-	{
-		public string InetAdress { set { } }
-		public ContentAlignment TextAlign { set { } }
-	}
-
-	public class TalleNorEmailLink : TalleNorButton
-	{
-		public string EmailAdress { set { } }
-		public ContentAlignment TextAlign { set { } }
-	}
-
 	public enum SortDirection { ascending, descending }
 
 	public class ValueFormatter
@@ -188,8 +136,6 @@ namespace tallenor
 		public override string HelpText { get { return ""; } }
 		public override void InitializeContent() { }
 	}
-
-	public class FrmTalleNorWelcome : PendingSubForm { public FrmTalleNorWelcome(TalleNorForm parent) { } }
 
 	#endregion
 

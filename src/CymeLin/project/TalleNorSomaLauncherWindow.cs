@@ -273,7 +273,64 @@ namespace tallenor
 			}
 		}
 
-		// Pending (throw-away until its issue makes it real)
-		public void StartLauncher() { }
+		public void StartLauncher()
+		{
+			ResetError();
+			IntPtr pVersion = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SomaLauncherVersion)));
+			IntPtr pVersionMin = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SomaLauncherVersion)));
+			IntPtr pSomaVersion = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SomaVersion)));
+			try
+			{
+				// installed library: its version and the oldest version it still serves
+				uint lRet = GetVersion(pVersion, pVersionMin);
+				SomaLauncherVersion version = (SomaLauncherVersion) Marshal.PtrToStructure(pVersion, typeof(SomaLauncherVersion));
+				SomaLauncherVersion versionMin = (SomaLauncherVersion) Marshal.PtrToStructure(pVersionMin, typeof(SomaLauncherVersion));
+				if(lRet != 0)
+					ShowError(3);
+				else if(CompareVersion(version, m_RequiredVersion) < 0)
+					ShowError(2);
+				else if(CompareVersion(m_RequiredVersion, versionMin) < 0)
+					ShowError(1);
+				else
+				{
+					SomaVersion ver;
+					SetVersion(out ver);
+					Marshal.StructureToPtr(ver, pSomaVersion, false);
+					uint[] adSpaceIDs = new uint[] {AdSpaceID, AdSpaceID_EventTracker};
+					lRet = SomaOpen(out ContextHandle, ApplicationID, pSomaVersion, FileName, adSpaceIDs, (uint) adSpaceIDs.Length);
+					if(lRet == 0)
+						lRet = SetBannerArea(ContextHandle, Hwnd, AdSpaceID);
+					if(lRet == 0)
+						lRet = ShowFullScreen(ContextHandle);
+					if(lRet == 14005)
+						ShowError(2);
+					else if(lRet != 0)
+						ShowError(0, lRet);
+					else
+						AppSettings.AdEnabled = true;
+				}
+			}
+			catch(DllNotFoundException)
+			{
+				ShowError(4);
+			}
+			catch(EntryPointNotFoundException)
+			{
+				ShowError(3);
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(pSomaVersion);
+				Marshal.FreeHGlobal(pVersionMin);
+				Marshal.FreeHGlobal(pVersion);
+			}
+		}
+
+		private static int CompareVersion(SomaLauncherVersion a, SomaLauncherVersion b)
+		{
+			if(a.nFVer != b.nFVer) return a.nFVer - b.nFVer;
+			if(a.nMVer != b.nMVer) return a.nMVer - b.nMVer;
+			return a.nLVer - b.nLVer;
+		}
 	}
 }
