@@ -149,40 +149,6 @@ namespace tallenor
 		public ContentAlignment TextAlign { set { } }
 	}
 
-	public enum SortDirection { ascending, descending }
-
-	public class ValueFormatter
-	{
-		public enum format_enum { FORMAT_EMPTY }
-		public static char DecimalSeparator { get { throw new NotImplementedException(); } }
-		public static string SystemTimeSeparator { get { throw new NotImplementedException(); } }
-		public static string SystemTimeFormatShort { get { throw new NotImplementedException(); } }
-		public static ushort ParseStringToUshort(string s) { throw new NotImplementedException(); }
-		public static uint ParseStringToUint(string s) { throw new NotImplementedException(); }
-		public static int ParseStringToInt(string s) { throw new NotImplementedException(); }
-		public static float ParseStringToFloat(string s) { throw new NotImplementedException(); }
-		public static string CostFormatTariff(uint v) { throw new NotImplementedException(); }
-		public static uint CostFormatTariffToValue(string s) { throw new NotImplementedException(); }
-		public static string CostFormatDisplay(uint v) { throw new NotImplementedException(); }
-		public static string CostFormatDisplay(long v, int a, string b, format_enum f) { throw new NotImplementedException(); }
-		public static string CostFormatMyBill(uint v) { throw new NotImplementedException(); }
-		public static string ByteFormat(long v, bool b) { throw new NotImplementedException(); }
-		public static string DateFormatDurationAsMin(long v) { throw new NotImplementedException(); }
-		public static string DateFormatDurationLong(uint v) { throw new NotImplementedException(); }
-		public static string DateFormatDurationShortCullWhenPossible(ulong v) { throw new NotImplementedException(); }
-		public static string asDateOrHour(long v) { throw new NotImplementedException(); }
-		public static string asFullDate(long v) { throw new NotImplementedException(); }
-		public static string asMonthnameDayYear(long v) { throw new NotImplementedException(); }
-		public static string asDayMonthYearShortShortDate(long v) { throw new NotImplementedException(); }
-		public static string asMonthYearDate(int month, int year) { throw new NotImplementedException(); }
-		public static string asYearMonthDay(DateTime d) { throw new NotImplementedException(); }
-		public static string MonthNameShort(int m) { throw new NotImplementedException(); }
-		public static string MonthFullShort(int m) { throw new NotImplementedException(); }
-		public static string DayNameFull(DayOfWeek d) { throw new NotImplementedException(); }
-		public static DayOfWeek TalleNorWeekDayToWeekDay(uint d) { throw new NotImplementedException(); }
-		public static uint WeekDayToTalleNorWeekDay(DayOfWeek d) { throw new NotImplementedException(); }
-	}
-
 	public class PendingSubForm : TalleNorSubForm
 	{
 		public override string HelpText { get { return ""; } }
