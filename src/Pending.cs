@@ -170,26 +170,6 @@ namespace tallenor
 		private bool StoreValues() { throw new NotImplementedException(); }
 	}
 
-	public class TalleNorTabControl : Control
-	{
-		public string Btn1Text { set { } }
-		public string Btn2Text { set { } }
-		public Control TabPage1Content { set { } }
-		public Control TabPage2Content { set { } }
-		public int CurrentPage { get { return 1; } }
-		public void showPage(int page) { }
-		public event EventHandler CurrentPageChanged;
-		public event EventHandler BeforePageChanged;
-	}
-
-	public class TalleNorDatagridColHeader : Control
-	{
-		public int CellWidth { get; set; }
-		public int ColIdx { get; set; }
-		public bool SortEnabled { get; set; }
-		public int SortOrder { get; set; }
-	}
-
 	public class NativeDateTimePicker : Control
 	{
 		public uint Format { set { } }
