@@ -47,15 +47,21 @@ namespace tallenor
 
 		private void calculateHeight()
 		{
+			int height=this.Height;
 			if (m_AutoHeight)
 			{
 				Graphics g=this.CreateGraphics();
 				SizeF sizeF=g.MeasureString(this.Text, this.Font, this.Width);
 				g.Dispose();
-				int height=(int)sizeF.Height+2;
-				if (this.Height!=height)
-					this.Height=height;
+				height=(int)sizeF.Height+2;
 			}
+			else if (height<this.Font.Height)
+			{
+				// at least one line high: Mono leaves out a line the label cannot hold
+				height=this.Font.Height;
+			}
+			if (this.Height!=height)
+				this.Height=height;
 		}
 	}
 }

@@ -23,6 +23,7 @@ namespace tallenor
 			this.btnRalvato.ImageUp = globals.BmpRalvato;
 			this.btnRalvato.ImageDown = globals.BmpRalvato;
 			this.btnRalvato.Visible = false;
+			this.btnRalvato.TabStop = false;
 			this.btnRalvato.Parent = this;
 			this.btnRalvato.Click += new EventHandler(this.btnRalvato_Click);
 			this.BackColor = globals.ColorBackground;
@@ -69,6 +70,23 @@ namespace tallenor
 
 		protected virtual void btnRalvato_Click(object sender, EventArgs e)
 		{
+		}
+
+		// As on the device, the arrow keys reach KeyDown (WinForms would move the focus with them): in a sub form that of
+		// the focused control; on the main screen that of the window, as Mono focuses its first control (the ad strip)
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			Keys key = keyData & Keys.KeyCode;
+			if ((key == Keys.Left) || (key == Keys.Right) || (key == Keys.Up) || (key == Keys.Down))
+			{
+				Control c = this.ActiveControl;
+				while ((c != null) && !(c is TalleNorSubForm))
+					c = c.Parent;
+				if (c == null)
+					this.OnKeyDown(new KeyEventArgs(keyData));
+				return (c == null);
+			}
+			return base.ProcessDialogKey(keyData);
 		}
 
 		protected override void OnResize(EventArgs e)

@@ -261,8 +261,7 @@ namespace tallenor
 
 			Graphics g = e.Graphics;
 
-			CloseArea1.Visible = false;
-			CloseArea2.Visible = false;
+			// (not hidden while painting: under Mono hiding a child repaints the menu at once, without end)
 
 			CloseArea1.Left = this.Width - globals.BmpO.Width - 3;
 			CloseArea1.Top = 3;

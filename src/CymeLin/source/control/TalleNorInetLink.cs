@@ -51,7 +51,7 @@ namespace tallenor
 			Graphics g = e.Graphics;
 			g.Clear(globals.ColorBackground);
 
-			StringFormat sf = new StringFormat();
+			StringFormat sf = new StringFormat(StringFormatFlags.NoWrap);
 			int align = (int)m_TextAlign;
 			if((align & 0x222) != 0)		// ...Center
 				sf.Alignment = StringAlignment.Center;

@@ -59,6 +59,7 @@ namespace tallenor
 				if(c.Bottom > contentHeight)
 					contentHeight = c.Bottom;
 			}
+			bool wasScrolling = m_Scrolling;
 			m_Scrolling = contentHeight > Height;
 			vsbScroll.Bounds = new Rectangle(Width - vsbScroll.Width, 0, vsbScroll.Width, Height);
 			vsbScroll.LargeChange = Math.Max(Height, 1);
@@ -67,6 +68,9 @@ namespace tallenor
 				vsbScroll.Value = 0;
 			vsbScroll.Visible = m_Scrolling;
 			pnlInner.Bounds = new Rectangle(0, -vsbScroll.Value, InnerWidth, Math.Max(contentHeight, Height));
+			// the width left to the content changed: the sub form lays it out again
+			if(m_Scrolling != wasScrolling)
+				OnSizeChanged(EventArgs.Empty);
 		}
 
 		private void vsbScroll_ValueChanged(object sender, EventArgs e)
