@@ -95,9 +95,49 @@ namespace tallenor
         }
 
 
-        // Pending (throw-away until its issue makes it real)
-        public override void ReadDatabaseTable() { throw new NotImplementedException(); }
-        protected override bool AddEmptyRecord(ref long ID, IntPtr DbHandle) { throw new NotImplementedException(); }
-        protected override bool UpdateRecord(DataRow dr, IntPtr DbHandle) { throw new NotImplementedException(); }
+        /// <summary>
+        /// the status column shows the active profile (the one of the SIM in the phone)
+        /// </summary>
+        private void SetStatusSort(DataRow dr)
+        {
+            dr["STATUSSORT"] = (bool)dr["ISACTIVE"] ? ResourcesUI.GetResourceString("FrmManageProfiles.txtActive") : "";
+        }
+
+        /// <summary>
+        /// reads all profiles
+        /// </summary>
+        public override void ReadDatabaseTable()
+        {
+            DbConn.ReadRecordRows<ProfileRecord>(this, DbConn.tallenor_open(ProfileID, TABLEID), TABLEID);
+            foreach (DataRow dr in Rows)
+            {
+                SetStatusSort(dr);
+            }
+        }
+
+        /// <summary>
+        /// adds a new profile (billing day 1, 4 decimals)
+        /// </summary>
+        protected override bool AddEmptyRecord(ref long ID, IntPtr DbHandle)
+        {
+            DataRow dr = NewRow();
+            dr["DECIMALS"] = 4;
+            dr["BILLINGPERIODSTART"] = 1;
+            bool result = DbConn.AddRecordRow<ProfileRecord>(dr, DbHandle, TABLEID, ref ID);
+            if (result)
+            {
+                SetStatusSort(dr);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// stores the row
+        /// </summary>
+        protected override bool UpdateRecord(DataRow dr, IntPtr DbHandle)
+        {
+            SetStatusSort(dr);
+            return DbConn.UpdateRecordRow<ProfileRecord>(dr, DbHandle, TABLEID);
+        }
     } // TalleNorProfileDT
 }

@@ -88,7 +88,23 @@ namespace tallenor
         }
 
 
-        // Pending (throw-away until its issue makes it real)
-        public static void FillProfileComboBox(System.Windows.Forms.ComboBox cbobx) { throw new NotImplementedException(); }
+        /// <summary>
+        /// fills the combo box with all profiles, sorted by name
+        /// </summary>
+        /// <param name="cbobx"></param>
+        public static void FillProfileComboBox(System.Windows.Forms.ComboBox cbobx)
+        {
+            ArrayList items = new ArrayList();
+            foreach (System.Data.DataRow dr in DbConn.CurrentProfilesDT.Rows)
+            {
+                TalleNorProfileLI PLI = new TalleNorProfileLI();
+                PLI.Name = (string)dr["NAME"];
+                PLI.ProfileID = (uint)dr["ID"];
+                items.Add(PLI);
+            }
+            items.Sort(new TalleNorProfileLI());
+            cbobx.Items.Clear();
+            cbobx.Items.AddRange(items.ToArray());
+        }
     } // TalleNorProfileLI
 }

@@ -104,9 +104,47 @@ namespace tallenor
         }
 
 
-        // Pending (throw-away until its issue makes it real)
-        public override void ReadDatabaseTable() { throw new NotImplementedException(); }
-        protected override bool AddEmptyRecord(ref long ID, IntPtr DbHandle) { throw new NotImplementedException(); }
-        protected override bool UpdateRecord(DataRow dr, IntPtr DbHandle) { throw new NotImplementedException(); }
+        /// <summary>
+        /// the period as one number to sort by (yyyymm)
+        /// </summary>
+        private void SetPeriodSort(DataRow dr)
+        {
+            dr["PERIODSORT"] = (long)(uint)dr["YEAR"] * 100 + (uint)dr["MONTH"];
+        }
+
+        /// <summary>
+        /// reads the rollover values of the profile
+        /// </summary>
+        public override void ReadDatabaseTable()
+        {
+            DbConn.ReadRecordRows<RolloverRecord>(this, DbConn.tallenor_open(ProfileID, TABLEID), TABLEID);
+            foreach (DataRow dr in Rows)
+            {
+                SetPeriodSort(dr);
+            }
+        }
+
+        /// <summary>
+        /// adds a new rollover value
+        /// </summary>
+        protected override bool AddEmptyRecord(ref long ID, IntPtr DbHandle)
+        {
+            DataRow dr = NewRow();
+            bool result = DbConn.AddRecordRow<RolloverRecord>(dr, DbHandle, TABLEID, ref ID);
+            if (result)
+            {
+                SetPeriodSort(dr);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// stores the row
+        /// </summary>
+        protected override bool UpdateRecord(DataRow dr, IntPtr DbHandle)
+        {
+            SetPeriodSort(dr);
+            return DbConn.UpdateRecordRow<RolloverRecord>(dr, DbHandle, TABLEID);
+        }
     } // TalleNorRolloverDT
 }

@@ -58,7 +58,22 @@ namespace tallenor
 			return (dest1.ToString().CompareTo(dest2.ToString()) * sortOrder);
 		}
 
-		// Pending (throw-away until its issue makes it real)
-		public static void FillDestinationComboBox(System.Windows.Forms.ComboBox cbobx, uint LocationID, LogDirectionType dir) { throw new NotImplementedException(); }
+		// fills the combo box with the destinations of the location and direction, sorted by name
+		public static void FillDestinationComboBox(System.Windows.Forms.ComboBox cbobx, uint LocationID, LogDirectionType dir)
+		{
+			TalleNorDestinationDT destinations = new TalleNorDestinationDT(AppSettings.CurrentProfileID, LocationID, dir);
+			destinations.ReadDatabaseTable();
+			ArrayList items = new ArrayList();
+			foreach (System.Data.DataRow dr in destinations.Rows)
+			{
+				TalleNorDestinationLI DLI = new TalleNorDestinationLI();
+				DLI.Name = (string)dr["NAME"];
+				DLI.DestinationID = (uint)dr["ID"];
+				items.Add(DLI);
+			}
+			items.Sort(new TalleNorDestinationLI());
+			cbobx.Items.Clear();
+			cbobx.Items.AddRange(items.ToArray());
+		}
 	}
 }
