@@ -65,6 +65,7 @@ namespace tallenor
 		public virtual void SetMenu(MainMenu men)
 		{
 			men.MenuItems.Clear();
+			// the main screen's empty soft key: under Mono a menu bar without items at the start never shows
 			men.MenuItems.Add(new MenuItem());
 		}
 

@@ -68,8 +68,8 @@ namespace tallenor
 				vsbScroll.Value = 0;
 			vsbScroll.Visible = m_Scrolling;
 			pnlInner.Bounds = new Rectangle(0, -vsbScroll.Value, InnerWidth, Math.Max(contentHeight, Height));
-			// the width left to the content changed: the sub form lays it out again
-			if(m_Scrolling != wasScrolling)
+			// the scroll bar narrowed the content: the sub form lays it out again
+			if(m_Scrolling && !wasScrolling)
 				OnSizeChanged(EventArgs.Empty);
 		}
 
