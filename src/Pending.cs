@@ -74,17 +74,4 @@ namespace tallenor
 
 	#endregion
 
-	#region issue 8: setup
-
-	public class FrmTalleNorSetupWizard : TalleNorSubForm
-	{
-		public enum SetupType { Profile, Location }
-		protected FrmTalleNorSetupWizard(TalleNorForm parent, SetupType type) { }
-		public override string HelpText { get { return ""; } }
-		public override void InitializeContent() { }
-	}
-
-	public class FrmTalleNorUpdate : PendingSubForm { public FrmTalleNorUpdate(TalleNorForm parent) { } }
-
-	#endregion
 }
