@@ -63,17 +63,6 @@ namespace tallenor
 
 	#endregion
 
-	#region issue 7: bill, status display and preferences
-
-	public class TalleNorStatusDisplay : Control { }
-	public class FrmTalleNorMyBill : PendingSubForm { public FrmTalleNorMyBill(TalleNorForm parent) { } }
-	public class FrmTalleNorAfterCallDisplay : PendingSubForm { public FrmTalleNorAfterCallDisplay(TalleNorForm parent) { } }
-	public class FrmTalleNorStatusDisplay : PendingSubForm { public FrmTalleNorStatusDisplay(TalleNorForm parent) { } }
-	public class FrmTalleNorRecalculate : PendingSubForm { public FrmTalleNorRecalculate(TalleNorForm parent) { } }
-	public class FrmTalleNorCallLogOptions : PendingSubForm { public FrmTalleNorCallLogOptions(TalleNorForm parent) { } }
-
-	#endregion
-
 	#region issue 8: setup
 
 	public class FrmTalleNorSetupWizard : TalleNorSubForm

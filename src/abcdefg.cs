@@ -687,8 +687,8 @@ namespace tallenor
 			{
 				TalleNorSubForm subFocus = ActiveSubForm;
 				SetSubFormMenu(subFocus);
-				if (!FocusSubForm(subFocus))
-					base.Focus();
+				if (!FocusSubForm(subFocus) && !base.Focus())
+					OnGotFocus(EventArgs.Empty);	// Mono: the form that held the closed sub form is not focused again
 				Application.DoEvents();
                 changeAdImage();
 			}
@@ -991,8 +991,8 @@ namespace tallenor
 
 
 			TalleNorSubForm subFocus = ActiveSubForm;
-			if (!FocusSubForm(subFocus))
-				base.Focus();
+			if (!FocusSubForm(subFocus) && !base.Focus())
+				OnGotFocus(EventArgs.Empty);	// Mono: as above
 			SetSubFormMenu(subFocus);
 			
 			Application.DoEvents();

@@ -109,6 +109,29 @@ namespace tallenor
 			}
 		}
 
+		// the values of a billing period
+		public void SetValues(PeriodRecord period)
+		{
+			QuantityVoice = period.quantityVoice;
+			TotalVoice = period.displayTotalVoice;
+			RemainingVoice = period.displayRemVoice;
+			CostVoice = period.costVoice;
+			IncludedVoice = period.displayIncVoice;
+			QuantitySMS = period.quantitySms;
+			TotalSMS = period.displayTotalSms;
+			RemainingSMS = period.displayRemSms;
+			CostSMS = period.costSms;
+			IncludedSMS = period.displayIncSms;
+			QuantityData = period.quantityData;
+			TotalData = period.displayTotalData;
+			RemainingData = period.displayRemData;
+			CostData = period.costData;
+			IncludedData = period.displayIncData;
+			TotalActual = period.costTotal;
+			TotalEstimated = period.costEstimated;
+			Invalidate();
+		}
+
 		// Constructor
 		public TalleNorMyBill()
 		{

@@ -1,0 +1,117 @@
+using System;
+using System.Windows.Forms;
+using Xunit;
+
+namespace tallenor.Tests
+{
+    // My bill, the status display and the preferences, through the forms as the main window joins them.
+    public class BillTests : MainWindow
+    {
+        // the preferences' screen i: after-call display, status display, recalculate, call log options, alerts
+        static TalleNorSubForm Prefs(FrmTalleNorMain main, int i)
+        {
+            main.openFrmPrefs();
+            Find<TalleNorClickLabel>(main.ActiveSubForm)[i].doClick();
+            return main.ActiveSubForm;
+        }
+
+        static void Menu(FrmTalleNorMain main, int i)
+        {
+            main.Menu.MenuItems[i].PerformClick();
+        }
+
+        [Fact]
+        public void TheStatusDisplayShowsTheCurrentPeriodAsItsPreferencesChooseWithoutTakingTheFocus()
+        {
+            Ui(delegate
+            {
+                FrmTalleNorMain main = Start();
+                TalleNorStatusDisplay status = Find<TalleNorStatusDisplay>(main)[0];
+                string cf = " " + AppSettings.CurrencySymbol, line1 = "Default Profile - " + AppSettings.CurrentLocatioName + "\n";
+                Assert.Equal(line1 + "Current: 0.00" + cf + ", est. 0.00" + cf, status.Text);
+                Assert.False(status.CanSelect);
+
+                // a monthly fee of 10.00 makes the profile dirty: back on the main screen the period is calculated
+                RatingTests.Set(new TalleNorProfileDT(), AppSettings.CurrentProfileID, "MONTHLYFEE", 100000u);
+                AppSettings.CurrentProfileDirtyFlag = true;
+                main.openFrmPrefs();
+                Menu(main, 0);
+                Assert.Equal(line1 + "Current: 10.00" + cf + ", est. 10.00" + cf, status.Text);
+                Assert.False(AppSettings.CurrentProfileDirtyFlag);
+
+                // minutes and SMS left, with a bar up to 20.00
+                FrmTalleNorStatusDisplay form = Assert.IsType<FrmTalleNorStatusDisplay>(Prefs(main, 1));
+                Find<RadioButton>(form)[1].Checked = true;
+                Find<CheckBox>(form)[0].Checked = true;
+                Find<TalleNorTextBox>(form)[0].Text = "20";
+                Menu(main, 0);
+                Assert.IsType<FrmTalleNorPrefs>(main.ActiveSubForm);
+                Assert.Equal(1, Registry.CC_2_0_RegGetValue("StatusDisplayType", 0));
+                Assert.Equal(1, Registry.CC_2_0_RegGetValue("StatusDisplayBar", 0));
+                Assert.Equal(20f, Registry.CC_2_0_RegGetValue("StatusDisplayBarMaxTotal", 0f));
+                Menu(main, 0);
+                Assert.Equal(line1 + "Current: 0:00 min, 0 SMS left", status.Text);
+            });
+        }
+
+        [Fact]
+        public void TheAfterCallDisplayPreferencesAreStoredWithOkAndLeftWithCancel()
+        {
+            Ui(delegate
+            {
+                FrmTalleNorMain main = Start();
+                FrmTalleNorAfterCallDisplay form = Assert.IsType<FrmTalleNorAfterCallDisplay>(Prefs(main, 0));
+                CheckBox[] boxes = Find<CheckBox>(form).ToArray();
+                Assert.True(boxes[0].Checked);   // the start shows it
+                boxes[1].Checked = false;
+                Find<TalleNorTextBox>(form)[0].Text = "9";
+                boxes[2].Checked = true;
+                Menu(main, 0);
+                Assert.False(Registry.CC_2_0_RegGetValue("AcdCountDown", true));
+                Assert.Equal(9, Registry.CC_2_0_RegGetValue("AcdCountDownSeconds", 0));
+                Assert.Equal(1, Registry.CC_2_0_RegGetValue("AcdLastCallInfo", 0));
+
+                // off, then Cancel: nothing changes
+                form = Assert.IsType<FrmTalleNorAfterCallDisplay>(Prefs(main, 0));
+                Find<CheckBox>(form)[0].CheckState = CheckState.Unchecked;   // as a tap does (Mono: not Checked)
+                Assert.False(Find<CheckBox>(form)[1].Enabled);
+                Menu(main, 1);
+                Assert.Equal(1, Registry.CC_2_0_RegGetValue("AcdAppearance", 0));
+            });
+        }
+
+        [Fact]
+        public void TheCallLogOptionHidesZeroSecondCalls()
+        {
+            Ui(delegate
+            {
+                FrmTalleNorMain main = Start();
+                Find<CheckBox>(Prefs(main, 3))[0].Checked = true;
+                Menu(main, 0);
+                Assert.True(Registry.CC_2_0_RegGetValue("HideZeroSecondCalls", false));
+                Assert.True(AppSettings.RefreshCallLog);
+            });
+        }
+
+        [Fact]
+        public void TheAlertsAreStored()
+        {
+            Ui(delegate
+            {
+                FrmTalleNorMain main = Start();
+                TalleNorSubForm form = Prefs(main, 4);
+                Find<CheckBox>(form).ForEach(box => box.Checked = true);
+                Find<TalleNorMultilineCheckBox>(form)[0].Checked = true;
+                TalleNorTextBox[] texts = Find<TalleNorTextBox>(form).ToArray();
+                texts[0].Text = "25.5";
+                texts[1].Text = "40";
+                texts[2].Text = "30";
+                Menu(main, 0);
+                Assert.Equal(15, Registry.CC_2_0_RegGetValue("AlertsActive", 0));
+                Assert.Equal(30, Registry.CC_2_0_RegGetValue("AlertMinutes", 0));
+                Assert.Equal(40f, Registry.CC_2_0_RegGetValue("AlertMonthlyBill", 0f));
+                Assert.Equal(25.5f, Registry.CC_2_0_RegGetValue("AlertMonthlyEstimated", 0f));
+            });
+        }
+    }
+}
