@@ -120,23 +120,38 @@ namespace tallenor
 			FillPeriods();
 		}
 
-		// imports the phone log (of the chosen period, or all of it), then calculates the chosen period or all,
-		// the oldest first (the rollover of a period goes into the next)
+		// the chosen period, or all of them, the oldest first
+		private System.Collections.ArrayList Periods(TalleNorPeriod per)
+		{
+			System.Collections.ArrayList periods = new System.Collections.ArrayList();
+			for (int i = cbobxPeriod.Items.Count - 1; i > 0; i--)
+			{
+				TalleNorPeriod p = (TalleNorPeriod)cbobxPeriod.Items[i];
+				if (per.Year < 0 || (p.Year == per.Year && p.Month == per.Month))
+					periods.Add(p);
+			}
+			return periods;
+		}
+
+		// imports the phone log of the months of the chosen periods (the month before too with a billing day
+		// other than 1), then calculates them, the oldest first (the rollover of a period goes into the next)
 		private void Recalculate()
 		{
 			TalleNorPeriod per = (TalleNorPeriod)cbobxPeriod.SelectedItem;
 			if (chkbxImport.Checked)
 			{
-				DbConn.tallenor_importPhoneLogIntoCallLog(AppSettings.CurrentProfileID, AppSettings.ImsiMCC, AppSettings.ImsiMNC, true, per.Month, per.Year);
-				if (per.Year < 0)
-					FillPeriods();
+				foreach (TalleNorPeriod p in Periods(per))
+				{
+					for (int i = (AppSettings.BillingDate != 1) ? -1 : 0; i <= 0; i++)
+					{
+						DateTime month = new DateTime(p.Year, p.Month, 1).AddMonths(i);
+						DbConn.tallenor_importPhoneLogIntoCallLog(AppSettings.CurrentProfileID, AppSettings.ImsiMCC, AppSettings.ImsiMNC, true, month.Month, month.Year);
+					}
+				}
+				FillPeriods();
 			}
-			for (int i = cbobxPeriod.Items.Count - 1; i > 0; i--)
-			{
-				TalleNorPeriod p = (TalleNorPeriod)cbobxPeriod.Items[i];
-				if (per.Year < 0 || (p.Year == per.Year && p.Month == per.Month))
-					DbConn.calculatePeriod(p);
-			}
+			foreach (TalleNorPeriod p in Periods(per))
+				DbConn.calculatePeriod(p);
 		}
 
 		private void CloseMe()
