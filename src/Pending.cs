@@ -20,7 +20,6 @@ namespace tallenor
 
 	#region issue 5: rate plan
 
-	public class FrmTalleNorRatePlan : PendingSubForm { public FrmTalleNorRatePlan(TalleNorForm parent) { } }
 	public class FrmTalleNorOutgoingDestination : PendingSubForm { public FrmTalleNorOutgoingDestination(TalleNorForm parent) { } }
 	public class FrmTalleNorRolloverMinutes : PendingSubForm { public FrmTalleNorRolloverMinutes(TalleNorForm parent) { } }
 
