@@ -54,15 +54,6 @@ namespace tallenor
 
 	#endregion
 
-	#region issue 6: call log
-
-	public partial class FrmTalleNorCallDetails
-	{
-		private void readDataConnections(uint LocationID) { throw new NotImplementedException(); }
-	}
-
-	#endregion
-
 	#region issue 7: bill, status display and preferences
 
 	public class TalleNorStatusDisplay : Control { }

@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Runtime.InteropServices;
 
 namespace tallenor
 {
@@ -88,8 +90,93 @@ namespace tallenor
             return false;
         }
 
-        // Pending (throw-away until its issue makes it real)
-        public override void ReadDatabaseTable() { throw new NotImplementedException(); }
-        protected override bool UpdateRecord(System.Data.DataRow dr, IntPtr DbHandle) { throw new NotImplementedException(); }
+        // the records of the period (of the "All" period every record), newest first
+        public override void ReadDatabaseTable()
+        {
+            TallenorDateTime.TallenorDateTimeType start = new TallenorDateTime.TallenorDateTimeType();
+            start.year = -1;
+            if (Period.Year >= 0)
+            {
+                // the period's first day, as TalleNorPeriod.DateDescription computes it
+                DateTime first = new DateTime(Period.Year, Period.Month, AppSettings.BillingDate).AddMonths(AppSettings.BillingDate != 1 ? -1 : 0);
+                start.year = first.Year;
+                start.month = first.Month;
+                start.day = first.Day;
+            }
+            Clear();
+            IntPtr hdb = DbConn.tallenor_openSorted_CallLog(ProfileID, DbConn.SORTBY_DATETIME_DESC, (int)LogRecordType.logRecordAll, ref start, false, IntPtr.Zero);
+            IntPtr precord = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(LogRecord)));
+            IntPtr plun = new IntPtr(precord.ToInt64() + Marshal.OffsetOf(typeof(LogRecord), "lun").ToInt64());
+            while (DbConn.tallenor_getNextRecord(hdb, TABLEID, precord) == DbConn.ERROR_SUCCESS)
+            {
+                RecordTypeAll all = (RecordTypeAll)Marshal.PtrToStructure(precord, typeof(RecordTypeAll));
+                DataRow dr = NewRow();
+                foreach (DataColumn column in Columns)
+                    dr[column] = (column.DataType == typeof(string)) ? (object)"" : Convert.ChangeType(0, column.DataType);
+                dr["ID"] = all.id;
+                dr["DATETIME"] = new DateTime(all.datetime.year, all.datetime.month, all.datetime.day, all.datetime.hour, all.datetime.minute, all.datetime.second).ToFileTimeUtc();
+                dr["TYPE"] = (uint)all.type;
+                dr["COST"] = all.cost;
+                dr["MCC"] = all.mcc;
+                dr["MNC"] = all.mnc;
+                dr["ROAMING"] = all.roaming;
+                dr["HOMEZONE"] = all.homezone;
+                dr["ISCALCULATED"] = all.isCalculated;
+                dr["FK_BILLINGBASEID"] = all.fk_billingbaseID;
+                dr["NUMBER"] = Marshal.PtrToStringUni(all.number) ?? "";
+                IntPtr contact = IntPtr.Zero;
+                if (all.type == LogRecordType.logRecordVoice)
+                {
+                    RecordTypeVoice voice = (RecordTypeVoice)Marshal.PtrToStructure(plun, typeof(RecordTypeVoice));
+                    dr["DURATION"] = voice.duration;
+                    dr["DURATIONBILLED"] = voice.durationBilled;
+                    dr["DIRECTION"] = (uint)voice.direction;
+                    dr["MISSED"] = voice.missed;
+                    contact = voice.contact;
+                }
+                else if (all.type == LogRecordType.logRecordSms)
+                {
+                    RecordTypeSms sms = (RecordTypeSms)Marshal.PtrToStructure(plun, typeof(RecordTypeSms));
+                    dr["PARTS"] = sms.parts;
+                    dr["PARTSBILLED"] = sms.partsBilled;
+                    dr["DIRECTION"] = (uint)sms.direction;
+                    contact = sms.contact;
+                }
+                else if (all.type == LogRecordType.logRecordData)
+                {
+                    RecordTypeData data = (RecordTypeData)Marshal.PtrToStructure(plun, typeof(RecordTypeData));
+                    dr["DATACONNECTION"] = (uint)data.connection;
+                    dr["DATADUR"] = data.duration;
+                    dr["BYTESIN"] = data.bytesIn;
+                    dr["BYTESOUT"] = data.bytesOut;
+                    dr["BYTES"] = data.bytesIn + data.bytesOut;
+                    dr["BYTESBILLED"] = data.bytesBilled;
+                }
+                // the contact's name, else the number
+                string who = Marshal.PtrToStringUni(contact);
+                dr["WHO"] = String.IsNullOrEmpty(who) ? dr["NUMBER"] : who;
+                dr["WHOSORT"] = dr["WHO"];
+                Rows.Add(dr);
+            }
+            Marshal.FreeHGlobal(precord);
+            DbConn.tallenor_close(hdb, TABLEID);
+        }
+
+        // stores what the call details change, the destination and the home zone flag, into the stored record
+        // (read and written whole in native memory: LogRecord's lun, marshalled as RecordTypeData, would not keep it)
+        protected override bool UpdateRecord(DataRow dr, IntPtr DbHandle)
+        {
+            IntPtr precord = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(LogRecord)));
+            IntPtr hdb = DbConn.tallenor_open(ProfileID, TABLEID);
+            bool success = (DbConn.tallenor_getRecordByID(hdb, TABLEID, precord, (uint)dr["ID"]) == DbConn.ERROR_SUCCESS);
+            RecordTypeAll all = (RecordTypeAll)Marshal.PtrToStructure(precord, typeof(RecordTypeAll));
+            all.fk_billingbaseID = (uint)dr["FK_BILLINGBASEID"];
+            all.homezone = (bool)dr["HOMEZONE"];
+            Marshal.StructureToPtr(all, precord, false);
+            success = success && (DbConn.tallenor_updateRecord(DbHandle, TABLEID, precord) == DbConn.ERROR_SUCCESS);
+            DbConn.tallenor_close(hdb, TABLEID);
+            Marshal.FreeHGlobal(precord);
+            return success;
+        }
     }
 }

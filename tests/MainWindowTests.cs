@@ -38,11 +38,10 @@ namespace tallenor.Tests
                 Assert.False(AppSettings.SomaLauncherWindow.IsError);
                 Assert.False(AppSettings.CheckFirstStart());
 
-                // (the call log, button 2, opens once its period list exists: issue 6)
-                Type[] sections = { typeof(FrmTalleNorMyBill), typeof(FrmTalleNorRatePlan), typeof(FrmTalleNorPrefs), typeof(FrmTalleNorSetup), typeof(FrmTalleNorShare) };
+                Type[] sections = { typeof(FrmTalleNorCallLog), typeof(FrmTalleNorMyBill), typeof(FrmTalleNorRatePlan), typeof(FrmTalleNorPrefs), typeof(FrmTalleNorSetup), typeof(FrmTalleNorShare) };
                 for (int i = 0; i < sections.Length; i++)
                 {
-                    Buttons(main)[3 + i].doClick();
+                    Buttons(main)[2 + i].doClick();
                     Assert.IsType(sections[i], main.ActiveSubForm);
                     main.closeAllSubForms();
                 }

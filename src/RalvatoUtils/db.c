@@ -1,8 +1,8 @@
 /*
  * RalvatoUtils: CymeLin's own native library (RalvatoUtils.dll of src/tallenor/DbConn.cs). This file: the
  * database, its tables and handles, and what the program asks of it (profiles, locations, destinations,
- * number lookup ...). device.c answers the app folder and the phone; pending.c stands in for the functions of
- * issues still open.
+ * number lookup ...). device.c answers the app folder and the phone, calllog.c the call log; pending.c stands in
+ * for the functions of issues still open.
  *
  * Storage: one text file per table and profile in the app folder (tallenor_getAppPath), named
  * db_<profileID>_<table>.txt (the profiles table: db_0_profiles.txt), so the data survives a restart. Its first
@@ -373,6 +373,8 @@ static void *open_filtered(uint32_t profileID, int table, int nf, int off0, uint
 }
 
 static int bad(void *h) { return h == NULL || h == INVALID_HANDLE_VALUE; }
+
+Table *handle_table(void *hDataBase) { return &((Handle *)hDataBase)->t; }
 
 void *tallenor_open(uint32_t profileID, int tableID)
 {

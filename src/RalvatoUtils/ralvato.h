@@ -223,6 +223,8 @@ void tbl_remove(Table *t, int i);
 void rec_copy(int tableID, void *dst, const void *src);	/* copies the strings too */
 void rec_free(int tableID, void *rec);				/* frees the strings */
 void db_path(char *buf, size_t len, uint32_t profileID, int tableID);
+void *tallenor_open(uint32_t profileID, int tableID);
+Table *handle_table(void *hDataBase);		/* the records a handle holds */
 
 /* strings (NULL counts as "") */
 size_t wcs_len(const WCHAR *s);
@@ -234,7 +236,7 @@ WCHAR *std_number(const WCHAR *number);	/* malloc'd: what tallenor_standardizeNu
 /* device.c */
 void app_path(char *buf, size_t len);	/* the folder of this library, with a trailing '/' */
 
-/* owned by the call log (pending.c until issue 6) */
+/* calllog.c */
 int tallenor_duplicateCallLog(uint32_t profileIDFrom, uint32_t profileIDTo);
 
 #endif

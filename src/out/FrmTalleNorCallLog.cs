@@ -151,7 +151,7 @@ namespace tallenor
 							DrawStringLeftAlign(g, s, ft, br, w, x, y);
 							if (AppSettings.CurrentProfileDirtyFlag || ((bool)drv["ISCALCULATED"]))
 							{
-								long cost    = (long)drv["COST"];
+								long cost    = (uint)drv["COST"];
                                 s = ValueFormatter.CostFormatDisplay(cost,8,null,ValueFormatter.format_enum.FORMAT_EMPTY);
 							}
 							else

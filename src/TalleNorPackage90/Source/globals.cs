@@ -900,7 +900,31 @@ namespace tallenor
 
         #endregion
 
-        // Pending (throw-away until its issue makes it real)
-        public static void addAllPeriodItems(ref ComboBox cbobx, bool p2) { throw new NotImplementedException(); }
+        // adds the billing periods from the one of the oldest call-log record to the current one (p2: newest first)
+        public static void addAllPeriodItems(ref ComboBox cbobx, bool p2)
+        {
+            DateTime now = DateTime.Now;
+            DateTime oldest = now;
+            TallenorDateTime.TallenorDateTimeType all = new TallenorDateTime.TallenorDateTimeType();
+            all.year = -1;
+            IntPtr hdb = DbConn.tallenor_openSorted_CallLog(AppSettings.CurrentProfileID, DbConn.SORTBY_DATETIME_ASC, (int)LogRecordType.logRecordAll, ref all, false, IntPtr.Zero);
+            LogRecord record = new LogRecord();
+            if (DbConn.CallRecord(hdb, DbConn.TABLEID_CALLLOG, ref record, DbConn.tallenor_getNextRecord))
+                oldest = new DateTime(Math.Min(now.Ticks, new DateTime(record.all.datetime.year, record.all.datetime.month, record.all.datetime.day).Ticks));
+            DbConn.tallenor_close(hdb, DbConn.TABLEID_CALLLOG);
+
+            // a date from the billing day on belongs to the period named after the next month
+            int billingDay = AppSettings.BillingDate;
+            if (billingDay != 1 && now.Day >= billingDay)
+                now = now.AddMonths(1);
+            if (billingDay != 1 && oldest.Day >= billingDay)
+                oldest = oldest.AddMonths(1);
+
+            System.Collections.ArrayList items = new System.Collections.ArrayList();
+            for (DateTime month = new DateTime(oldest.Year, oldest.Month, 1); month <= now; month = month.AddMonths(1))
+                items.Add(new TalleNorPeriod(month.Year, month.Month));
+            items.Sort(new TalleNorPeriod(p2 ? TalleNorPeriod.SortOrder.DESC : TalleNorPeriod.SortOrder.ASC));
+            cbobx.Items.AddRange(items.ToArray());
+        }
     }
 }
