@@ -53,15 +53,6 @@ namespace tallenor
 
 	#endregion
 
-	#region issue 6: call log
-
-	public partial class FrmTalleNorCallDetails
-	{
-		private void readDataConnections(uint LocationID) { throw new NotImplementedException(); }
-	}
-
-	#endregion
-
 	#region issue 8: setup
 
 	public class FrmTalleNorSetupWizard : TalleNorSubForm
