@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -18,6 +19,58 @@ namespace tallenor.Tests
         static void Menu(FrmTalleNorMain main, int i)
         {
             main.Menu.MenuItems[i].PerformClick();
+        }
+
+        [Fact]
+        public void MyBillShowsTheChosenPeriodCalculatedAgainAfterARatePlanChange()
+        {
+            PhoneLog("CALL {0}-01 10:00:00 OUT 0891234 90");   // this month: 90 s
+            Ui(delegate
+            {
+                FrmTalleNorMain main = Start();
+                DateTime today = DateTime.Today;
+                RatingTests.Log(today.AddMonths(-1).ToString("yyyy-MM") + "-15 10:00", 1, "0891234", 262, false, 120, 0, 2);   // last month: 120 s
+                // 1 min anytime; All Outgoing 0.60 a minute, by the second, from the included minutes
+                RatingTests.Set(new TalleNorProfileDT(), AppSettings.CurrentProfileID, "USEANYTIME", true, "INCLUDEDVOICEANYTIME", 60u);
+                RatingTests.Dest("All Outgoing", "VOICEOFFPEAK", 6000u, "USEINCLUDED", true);
+                AppSettings.CurrentProfileDirtyFlag = true;
+
+                main.openFrmMyBill();
+                TalleNorMyBill bill = Find<TalleNorMyBill>(main.ActiveSubForm)[0];
+                // this month: 60 of 90 s included, 30 s: 0.30; estimated 0.30 x days of the month / days so far
+                Assert.Equal(new uint[] { 90, 60, 0, 3000, 3000 * (uint)DateTime.DaysInMonth(today.Year, today.Month) / (uint)today.Day },
+                             new[] { bill.fTotalMin, bill.fIncludedMin, bill.fRemainingMin, bill.fTotalBill, bill.fEstimatedBill });
+                Find<ComboBox>(main.ActiveSubForm)[0].SelectedIndex = 1;
+                Assert.Equal(6000u, bill.fTotalBill);   // last month: 60 of 120 s charged
+                // 1.20 a minute: back from another screen, My bill calculates again
+                RatingTests.Dest("All Outgoing", "VOICEOFFPEAK", 12000u);
+                AppSettings.CurrentProfileDirtyFlag = true;
+                main.openFrmPrefs();
+                Menu(main, 0);
+                Assert.Equal(12000u, bill.fTotalBill);
+                Assert.False(AppSettings.CurrentProfileDirtyFlag);
+            });
+        }
+
+        [Fact]
+        public void RecalculateImportsThePhoneLogAndCalculatesThePeriods()
+        {
+            PhoneLog("CALL {0}-01 10:00:00 OUT 0891234 60");
+            Ui(delegate
+            {
+                FrmTalleNorMain main = Start();
+                RatingTests.Dest("All Outgoing", "VOICEOFFPEAK", 6000u);   // 0.60 a minute
+                AppSettings.CurrentProfileDirtyFlag = true;
+                PhoneLog("CALL {0}-01 11:00:00 OUT 0891234 30");           // a call the call log does not hold yet
+                TalleNorSubForm form = Prefs(main, 2);
+                Assert.StartsWith("Your rate plan has changed", Find<AutoSizeLabel>(form)[0].Text);
+                Assert.Equal(new[] { "All", "Current" }, Find<ComboBox>(form)[0].Items.Cast<object>().Select(p => p.ToString()));
+                Find<CheckBox>(form)[0].Checked = true;
+                Menu(main, 0);
+                Assert.IsType<FrmTalleNorPrefs>(main.ActiveSubForm);
+                Assert.Equal(new uint[] { 6000, 3000 }, RatingTests.Read(RatingTests.Cost));
+                Assert.False(AppSettings.CurrentProfileDirtyFlag);
+            });
         }
 
         [Fact]
@@ -90,6 +143,9 @@ namespace tallenor.Tests
                 Menu(main, 0);
                 Assert.True(Registry.CC_2_0_RegGetValue("HideZeroSecondCalls", false));
                 Assert.True(AppSettings.RefreshCallLog);
+                Find<CheckBox>(Prefs(main, 3))[0].Checked = false;   // and off again (the option outlives the test)
+                Menu(main, 0);
+                Assert.False(AppSettings.HideZeroSecondCalls);
             });
         }
 

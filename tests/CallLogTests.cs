@@ -9,22 +9,8 @@ using Xunit;
 namespace tallenor.Tests
 {
     // The call log: the phone's log (device.txt) imported at the first start, the call log screen, call details, export.
-    public class CallLogTests : MainWindow, IDisposable
+    public class CallLogTests : MainWindow
     {
-        static readonly string Device = Path.Combine(AppSettings.FileLocation, "device.txt");
-        readonly string m_Device = File.ReadAllText(Device);
-
-        public void Dispose()
-        {
-            File.WriteAllText(Device, m_Device);
-        }
-
-        // adds lines to the phone's log; {0} is this month (yyyy-MM)
-        void PhoneLog(params string[] lines)
-        {
-            File.AppendAllText(Device, string.Format(string.Join("\n", lines) + "\n", DateTime.Now.ToString("yyyy-MM")));
-        }
-
         // the columns of the rows the call log shows
         static string Shown(string columns)
         {

@@ -14,8 +14,23 @@ namespace tallenor.Tests
 {
     // Test helper: the program's main window as its start opens it, on a fresh database and registry (FreshDatabase).
     // Every step runs on one thread (Ui), as WinForms under Mono wants its forms created and used on one thread.
-    public abstract class MainWindow : FreshDatabase
+    // PhoneLog adds to the phone's log (device.txt); the test's end gives the phone its log back.
+    public abstract class MainWindow : FreshDatabase, IDisposable
     {
+        static readonly string Device = Path.Combine(AppSettings.FileLocation, "device.txt");
+        readonly string m_Device = File.ReadAllText(Device);
+
+        public void Dispose()
+        {
+            File.WriteAllText(Device, m_Device);
+        }
+
+        // adds lines to the phone's log; {0} is this month (yyyy-MM)
+        protected static void PhoneLog(params string[] lines)
+        {
+            File.AppendAllText(Device, string.Format(string.Join("\n", lines) + "\n", DateTime.Now.ToString("yyyy-MM")));
+        }
+
         static readonly BlockingCollection<Action> s_Steps = new BlockingCollection<Action>();
 
         static MainWindow()

@@ -26,7 +26,7 @@ namespace tallenor.Tests
         // a call-log record as the phone-log import stores it: its start, type, number, network (262: home, else
         // 232/3), home zone, then the first words of its type's part (voice: seconds, 0, direction; SMS: parts, 0,
         // direction; data: 0, 0, seconds, 0, bytes in, bytes out, 0, 0, 0, connection)
-        static void Log(string when, uint type, string number, ushort mcc, bool homezone, params uint[] lun)
+        internal static void Log(string when, uint type, string number, ushort mcc, bool homezone, params uint[] lun)
         {
             LogRecord r = new LogRecord();
             DateTime d = DateTime.Parse(when, CultureInfo.InvariantCulture);
@@ -48,7 +48,7 @@ namespace tallenor.Tests
         }
 
         // a field of every call-log record, in their order
-        static uint[] Read(Func<IntPtr, uint> field)
+        internal static uint[] Read(Func<IntPtr, uint> field)
         {
             List<uint> values = new List<uint>();
             IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(LogRecord))), h = DbConn.tallenor_open(P, DbConn.TABLEID_CALLLOG);
@@ -60,7 +60,7 @@ namespace tallenor.Tests
         }
 
         static RecordTypeAll All(IntPtr p) { return ((LogRecord)Marshal.PtrToStructure(p, typeof(LogRecord))).all; }
-        static uint Cost(IntPtr p) { return All(p).cost; }
+        internal static uint Cost(IntPtr p) { return All(p).cost; }
         static Func<IntPtr, uint> Word(int i) { return p => (uint)Marshal.ReadInt32(p, Lun + 4 * i); }
 
         // stores columns of a row (by ID; -1: a new row) as the forms do; returns its ID
@@ -78,7 +78,7 @@ namespace tallenor.Tests
 
         static TalleNorDestinationDT Dests(uint location, uint dir) { return new TalleNorDestinationDT(P, location, (LogDirectionType)dir); }
 
-        static uint Dest(string name, params object[] columnsAndValues)
+        internal static uint Dest(string name, params object[] columnsAndValues)
         {
             TalleNorDestinationDT dt = Dests(Home, name.EndsWith("Incoming") ? In : Out);
             dt.ReadDatabaseTable();
