@@ -22,34 +22,10 @@ namespace tallenor
 
 	public class FrmTalleNorRatePlan : PendingSubForm { public FrmTalleNorRatePlan(TalleNorForm parent) { } }
 	public class FrmTalleNorOutgoingDestination : PendingSubForm { public FrmTalleNorOutgoingDestination(TalleNorForm parent) { } }
-	public class FrmTalleNorRolloverMinutes : PendingSubForm { public FrmTalleNorRolloverMinutes(TalleNorForm parent) { } }
 
 	public partial class FrmTalleNorInOutAddEditNumberPattern
 	{
 		private bool StoreValues() { throw new NotImplementedException(); }
-	}
-
-	public class NativeDateTimePicker : Control
-	{
-		public uint Format { set { } }
-		public string CustomFormat { set { } }
-		public bool ShowUpDown { set { } }
-		public void Create() { }
-		public DateTime Value { get; set; }
-		public uint TimeInSeconds { get; set; }
-	}
-
-	public class TimeInterval : Control
-	{
-		public NativeDateTimePicker Start { get { return null; } }
-		public NativeDateTimePicker End { get { return null; } }
-	}
-
-	public class TalleNorIncrementDataTime
-	{
-		public TalleNorIncrementDataTime(long amount, bool isByte) { }
-		public long Amount { get { return 0; } }
-		public bool isByte { get { return false; } }
 	}
 
 	#endregion

@@ -520,7 +520,7 @@ namespace tallenor
 				VScrollbar.Maximum=rowcount;
 				VScrollbar.Minimum=0;
 				VScrollbar.SmallChange=1;
-				VScrollbar.LargeChange=VisRows;
+				VScrollbar.LargeChange=Math.Max(VisRows,0);	// not below 0: a grid sized after its line height counts -1 rows until its first paint
 				// if new range is smaller than current scrollvalue, update
 				if (VScrollbar.Value>VScrollbar.Maximum)
 				{

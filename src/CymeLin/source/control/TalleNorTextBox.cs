@@ -30,5 +30,15 @@ namespace tallenor
 			}
 			base.OnKeyPress(e);
 		}
+
+		// Mono: a click right of the text of a narrow box leaves the caret past its end
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			if(SelectionStart > Text.Length)
+			{
+				SelectionStart = Text.Length;
+			}
+			base.OnMouseUp(e);
+		}
 	}
 }
