@@ -20,21 +20,11 @@ namespace tallenor
 
 	#region issue 5: rate plan
 
-	public class FrmTalleNorRatePlan : PendingSubForm { public FrmTalleNorRatePlan(TalleNorForm parent) { } }
 	public class FrmTalleNorOutgoingDestination : PendingSubForm { public FrmTalleNorOutgoingDestination(TalleNorForm parent) { } }
 
 	public partial class FrmTalleNorInOutAddEditNumberPattern
 	{
 		private bool StoreValues() { throw new NotImplementedException(); }
-	}
-
-	#endregion
-
-	#region issue 6: call log
-
-	public partial class FrmTalleNorCallDetails
-	{
-		private void readDataConnections(uint LocationID) { throw new NotImplementedException(); }
 	}
 
 	#endregion
