@@ -31,7 +31,7 @@ namespace tallenor
 			base.OnKeyPress(e);
 		}
 
-		// Mono: a click right of the text of a narrow box leaves the caret past its end
+		// Mono: a click right of the text can leave the caret past its end (the billing day's box), and a key then throws
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			if(SelectionStart > Text.Length)
