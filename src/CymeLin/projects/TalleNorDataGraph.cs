@@ -137,6 +137,77 @@ namespace tallenor
 		{
 		}
 
+		// one bar a day of the billing period: the records of the table's view, stacked by kind
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			if(!normalResize)
+			{
+				doResize();
+				normalResize = true;
+			}
+			CreateMemoryBitmap();
+			OffGraphics.FillRectangle(m_brBkg, 0, 0, Width, Height);
+
+			DateTime start = new DateTime(Year, Month, 1);
+			try
+			{
+				start = new DateTime(Year, Month, BillingDate);
+			}
+			catch
+			{
+			}
+			if(BillingDate != 1)
+				start = start.AddMonths(-1);
+			int days = (start.AddMonths(1) - start).Days;
+
+			// count the records of each day and kind (in, out, missed, data)
+			int[,] count = new int[days, 4];
+			int max = 1;
+			for(int i = 0; i < RowCount; i++)
+			{
+				System.Data.DataRowView drv = m_CurrentDataTable.DefaultView[i];
+				int day = (DateTime.FromFileTimeUtc((long)drv["DATETIME"]) - start).Days;
+				if(day < 0 || day >= days)
+					continue;
+				int kind;
+				if((uint)drv["TYPE"] == (uint)LogRecordType.logRecordData)
+					kind = 3;
+				else if((bool)drv["MISSED"])
+					kind = 2;
+				else if((uint)drv["DIRECTION"] == (uint)LogDirectionType.directionIn)
+					kind = 0;
+				else
+					kind = 1;
+				count[day, kind]++;
+				max = Math.Max(max, count[day, 0] + count[day, 1] + count[day, 2] + count[day, 3]);
+			}
+
+			Font ft = new Font("Tahoma", 7, FontStyle.Regular);
+			int left = 18;
+			int bottom = Height - 14;
+			float barWidth = (float)(Width - left - 2) / days;
+			Brush[] brKind = new Brush[] { m_brBarIn, m_brBarOut, m_brBarMiss, m_brBarData };
+			for(int d = 0; d < days; d++)
+			{
+				int x = left + (int)(d * barWidth);
+				int y = bottom;
+				for(int k = 0; k < 4; k++)
+				{
+					int h = count[d, k] * (bottom - 12) / max;
+					y -= h;
+					OffGraphics.FillRectangle(brKind[k], x, y, Math.Max(1, (int)barWidth - 1), h);
+				}
+				if(d % 7 == 0)
+					DrawStringLeftAlign(OffGraphics, "" + start.AddDays(d).Day, ft, m_brTextNormal, (int)barWidth, x, bottom + 1);
+			}
+			OffGraphics.DrawLine(m_pLines, left - 1, 4, left - 1, bottom);
+			OffGraphics.DrawLine(m_pLines, left - 1, bottom, Width - 1, bottom);
+			DrawStringRightAlign(OffGraphics, "" + max, ft, m_brTextNormal, left - 3, 0, 2);
+			ft.Dispose();
+
+			e.Graphics.DrawImage(OffBmp, 0, 0);
+		}
+
 		private void CreateMemoryBitmap()
 		{
 			if ((OffBmp == null) ||
