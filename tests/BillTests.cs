@@ -84,13 +84,16 @@ namespace tallenor.Tests
                 Assert.Equal(line1 + "Current: 0.00" + cf + ", est. 0.00" + cf, status.Text);
                 Assert.False(status.CanSelect);
 
-                // a monthly fee of 10.00 makes the profile dirty: back on the main screen the period is calculated
+                // a monthly fee of 10.00 makes the profile dirty: the display keeps the values calculated, until
+                // My bill calculates the period again
                 RatingTests.Set(new TalleNorProfileDT(), AppSettings.CurrentProfileID, "MONTHLYFEE", 100000u);
                 AppSettings.CurrentProfileDirtyFlag = true;
                 main.openFrmPrefs();
                 Menu(main, 0);
+                Assert.EndsWith("Current: 0.00" + cf + ", est. 0.00" + cf, status.Text);
+                main.openFrmMyBill();
+                Menu(main, 0);
                 Assert.Equal(line1 + "Current: 10.00" + cf + ", est. 10.00" + cf, status.Text);
-                Assert.False(AppSettings.CurrentProfileDirtyFlag);
 
                 // minutes and SMS left, with a bar up to 20.00
                 FrmTalleNorStatusDisplay form = Assert.IsType<FrmTalleNorStatusDisplay>(Prefs(main, 1));

@@ -218,7 +218,7 @@ namespace tallenor.Tests
             Log("2024-04-15 00:00", Voice, "089123", 262, false, 60, 0, Out);
             Log("2024-05-15 00:00", Voice, "089123", 262, false, 60, 0, Out);
             AppSettings.CurrentProfileDirtyFlag = true;
-            Assert.Equal(92000u, DbConn.readPeriod(May).costTotal);   // 10.00 + 2 x 0.60 - 2.00
+            Assert.Equal(92000u, DbConn.readPeriod(May, true).costTotal);   // 10.00 + 2 x 0.60 - 2.00
             Assert.False(AppSettings.CurrentProfileDirtyFlag);
             Assert.Equal(new uint[] { 1, 0, 1, 0 }, Read(p => All(p).isCalculated ? 1u : 0u));
             Assert.Equal(DbConn.ERROR_NO_MORE_ITEMS, DbConn.tallenor_getPeriodByDate(P, (uint)today.Month, (uint)today.Year, Marshal.AllocHGlobal(200)));

@@ -33,11 +33,12 @@ namespace tallenor
             return pr;
         }
 
-        // The stored values of a billing period, calculated first when the profile is dirty or they are missing.
-        public static PeriodRecord readPeriod(TalleNorPeriod period)
+        // The stored values of a billing period, calculated first when they are missing or, with whenDirty, when
+        // the profile is dirty.
+        public static PeriodRecord readPeriod(TalleNorPeriod period, bool whenDirty)
         {
             PeriodRecord pr = new PeriodRecord();
-            if (AppSettings.CurrentProfileDirtyFlag || !CallRecord(IntPtr.Zero, TABLEID_PERIODVALUES, ref pr,
+            if ((whenDirty && AppSettings.CurrentProfileDirtyFlag) || !CallRecord(IntPtr.Zero, TABLEID_PERIODVALUES, ref pr,
                     delegate(IntPtr hdb, int tableID, IntPtr precord) { return tallenor_getPeriodByDate(AppSettings.CurrentProfileID, (uint)period.Month, (uint)period.Year, precord); }))
             {
                 pr = calculatePeriod(period);

@@ -103,7 +103,7 @@ namespace tallenor
 			TalleNorPeriod per = (TalleNorPeriod)cbobxPeriod.SelectedItem;
 			if (per!=null)
 			{
-				myBill.SetValues(DbConn.readPeriod(per));
+				myBill.SetValues(DbConn.readPeriod(per, true));
 			}
 			AppSettings.RefreshMyBill = false;
 		}

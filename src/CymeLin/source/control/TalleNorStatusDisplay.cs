@@ -19,7 +19,7 @@ namespace tallenor
 			Font = new Font("Tahoma", 8, FontStyle.Regular);
 		}
 
-		// reads the values (the period calculated when the profile is dirty), then paints them
+		// reads the stored values (the period calculated when there are none), then paints them
 		public override void Refresh()
 		{
 			DateTime now = DateTime.Now;
@@ -27,7 +27,7 @@ namespace tallenor
 			if (billingDay != 1 && now.Day >= billingDay)
 				now = now.AddMonths(1);
 			TalleNorPeriod per = new TalleNorPeriod(now.Year, now.Month);
-			PeriodRecord pr = DbConn.readPeriod(per);
+			PeriodRecord pr = DbConn.readPeriod(per, false);
 			string cf = " " + AppSettings.CurrencySymbol;
 
 			string line1 = AppSettings.CurrentProfileName + " - " + AppSettings.CurrentLocatioName + "\n";
