@@ -29,7 +29,7 @@ namespace tallenor.Tests
             {
                 FrmTalleNorMain main = Start();
                 DateTime today = DateTime.Today;
-                RatingTests.Log(today.AddMonths(-1).ToString("yyyy-MM") + "-15 10:00", 1, "0891234", 262, false, 120, 0, 2);   // last month: 120 s
+                RatingTests.Call(today.AddMonths(-1).ToString("yyyy-MM") + "-15 10:00", "0891234", 120);   // last month: 120 s
                 // 1 min anytime; All Outgoing 0.60 a minute, by the second, from the included minutes
                 RatingTests.Set(new TalleNorProfileDT(), AppSettings.CurrentProfileID, "USEANYTIME", true, "INCLUDEDVOICEANYTIME", 60u);
                 RatingTests.Dest("All Outgoing", "VOICEOFFPEAK", 6000u, "USEINCLUDED", true);

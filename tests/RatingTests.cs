@@ -47,6 +47,11 @@ namespace tallenor.Tests
             Memory.StringFree(r.all.number);
         }
 
+        internal static void Call(string when, string number, uint seconds, uint dir = Out, ushort mcc = 262, bool homezone = false)
+        {
+            Log(when, Voice, number, mcc, homezone, seconds, 0, dir);
+        }
+
         // a field of every call-log record, in their order
         internal static uint[] Read(Func<IntPtr, uint> field)
         {
@@ -105,15 +110,15 @@ namespace tallenor.Tests
                 "WEEKENDSTARTDAY", 5u, "WEEKENDSTART", 64800u, "WEEKENDENDDAY", 1u, "WEEKENDEND", 21600u);
             Set(new TalleNorHolidayDT(P, Home), -1, "NAME", "Ascension", "HOLIDAY", new DateTime(2024, 5, 9).ToFileTimeUtc());
 
-            Log("2024-05-01 10:00", Voice, "089123", 262, false, 45, 0, Out);     // Wed peak, 60 s: 0.60
-            Log("2024-05-01 20:00", Voice, "089123", 262, false, 61, 0, Out);     // off-peak, 60 + 30 s: 0.45
-            Log("2024-05-03 17:00", Voice, "089123", 262, false, 100, 0, Out);    // Fri after the peak, before the weekend: 120 s off-peak 0.60
-            Log("2024-05-06 05:00", Voice, "089123", 262, false, 30, 0, Out);     // Mon before 6 h, weekend: 60 s 0.12
-            Log("2024-05-09 10:00", Voice, "089123", 262, false, 60, 0, Out);     // holiday, priced as weekend: 0.12
-            Log("2024-05-04 12:00", Voice, "01701234", 262, false, 60, 0, Out);   // Sat, Mobile has no weekend: off-peak 0.30
-            Log("2024-05-01 11:00", Voice, "0301234", 262, false, 90, 0, Out);    // Landline peak, 90 s less the free minute: 0.30
-            Log("2024-05-02 10:00", Voice, "089123", 262, false, 0, 0, Missed);   // missed: 0
-            Log("2024-06-01 10:00", Voice, "089123", 262, false, 60, 0, Out);     // June: another period
+            Call("2024-05-01 10:00", "089123", 45);     // Wed peak, 60 s: 0.60
+            Call("2024-05-01 20:00", "089123", 61);     // off-peak, 60 + 30 s: 0.45
+            Call("2024-05-03 17:00", "089123", 100);    // Fri after the peak, before the weekend: 120 s off-peak 0.60
+            Call("2024-05-06 05:00", "089123", 30);     // Mon before 6 h, weekend: 60 s 0.12
+            Call("2024-05-09 10:00", "089123", 60);     // holiday, priced as weekend: 0.12
+            Call("2024-05-04 12:00", "01701234", 60);   // Sat, Mobile has no weekend: off-peak 0.30
+            Call("2024-05-01 11:00", "0301234", 90);    // Landline peak, 90 s less the free minute: 0.30
+            Call("2024-05-02 10:00", "089123", 0, Missed);   // missed: 0
+            Call("2024-06-01 10:00", "089123", 60);     // June: another period
 
             PeriodRecord pr = DbConn.calculatePeriod(May);
             Assert.Equal(new uint[] { 6000, 4500, 6000, 1200, 1200, 3000, 3000, 0, 0 }, Read(Cost));
@@ -132,9 +137,9 @@ namespace tallenor.Tests
             Dest("All Outgoing", "VOICEOFFPEAK", 6000u, "USEINCLUDED", true);
             Pattern("Mobile", "0170");
             Dest("Mobile", "VOICEOFFPEAK", 3000u, "USEINCLUDED", true, "CHARGEDEDUCTINCL", true);
-            Log("2024-05-02 10:00", Voice, "089123", 262, false, 100, 0, Out);    // 100 s anytime: 0
-            Log("2024-05-02 11:00", Voice, "01701234", 262, false, 60, 0, Out);   // 20 s anytime, 40 s rollover, charged: 0.30
-            Log("2024-05-02 12:00", Voice, "089123", 262, false, 30, 0, Out);     // 20 s rollover, 10 s charged: 0.10
+            Call("2024-05-02 10:00", "089123", 100);    // 100 s anytime: 0
+            Call("2024-05-02 11:00", "01701234", 60);   // 20 s anytime, 40 s rollover, charged: 0.30
+            Call("2024-05-02 12:00", "089123", 30);     // 20 s rollover, 10 s charged: 0.10
 
             PeriodRecord pr = DbConn.calculatePeriod(May);
             Assert.Equal(new uint[] { 0, 3000, 1000 }, Read(Cost));
@@ -142,7 +147,7 @@ namespace tallenor.Tests
 
             // by time class instead: 1 min off-peak, then the rollover; a call of 0 s costs nothing
             Set(new TalleNorProfileDT(), P, "USEANYTIME", false, "INCLUDEDMINOFFPEAK", 60u);
-            Log("2024-05-31 23:00", Voice, "00431", 262, false, 0, 0, Out);
+            Call("2024-05-31 23:00", "00431", 0);
             pr = DbConn.calculatePeriod(May);
             // 60 s off-peak, 40 s rollover: 0; 20 s rollover, charged: 0.30; 30 s: 0.30; nothing left for June
             Assert.Equal(new uint[] { 0, 3000, 3000, 0 }, Read(Cost));
@@ -197,7 +202,7 @@ namespace tallenor.Tests
             Set(new TalleNorProfileDT(), P, "MONTHLYFEE", 100000u, "REBATE", 20000u, "MINTURNOVER", 150000u);
             Dest("All Outgoing", "VOICEOFFPEAK", 6000u);
             DateTime today = DateTime.Today;
-            Log("2024-05-02 10:00", Voice, "089123", 262, false, 60, 0, Out);
+            Call("2024-05-02 10:00", "089123", 60);
             Log(today.ToString("yyyy-MM-dd") + " 00:01", Voice, "089123", 262, false, 60, 0, Out);
 
             // May: 10.00 + 0.60 - 2.00 = 8.60, at least 15.00; the period is over, the estimate is the bill
@@ -215,8 +220,8 @@ namespace tallenor.Tests
             // and costs of the other periods no longer hold
             Set(new TalleNorProfileDT(), P, "BILLINGPERIODSTART", 15u);
             AppSettings.CurrentProfileBillingPeriodStart = 15;
-            Log("2024-04-15 00:00", Voice, "089123", 262, false, 60, 0, Out);
-            Log("2024-05-15 00:00", Voice, "089123", 262, false, 60, 0, Out);
+            Call("2024-04-15 00:00", "089123", 60);
+            Call("2024-05-15 00:00", "089123", 60);
             AppSettings.CurrentProfileDirtyFlag = true;
             Assert.Equal(92000u, DbConn.readPeriod(May, true).costTotal);   // 10.00 + 2 x 0.60 - 2.00
             Assert.False(AppSettings.CurrentProfileDirtyFlag);
@@ -236,11 +241,11 @@ namespace tallenor.Tests
             Set(new TalleNorLocationNetworkDT(P, abroad), -1, "MCC", (ushort)232, "MNC", (ushort)3);
             Set(Dests(abroad, Out), -1, "NAME", "All Outgoing", "ISDEFAULT", true, "VOICEOFFPEAK", 9000u);
             Set(Dests(abroad, In), -1, "NAME", "All Incoming", "ISDEFAULT", true, "VOICEOFFPEAK", 600u);
-            Log("2024-05-02 10:00", Voice, "089123", 262, true, 60, 0, Out);     // home zone: 0.12
-            Log("2024-05-02 11:00", Voice, "089123", 262, false, 60, 0, Out);    // 0.60
-            Log("2024-05-02 12:00", Voice, "089123", 262, false, 60, 0, In);     // 0.06
-            Log("2024-05-03 10:00", Voice, "089123", 232, true, 60, 0, Out);     // roaming, no home zone: 0.90
-            Log("2024-05-03 11:00", Voice, "089123", 232, false, 60, 0, In);     // roaming incoming, free and not billed
+            Call("2024-05-02 10:00", "089123", 60, Out, 262, true);     // home zone: 0.12
+            Call("2024-05-02 11:00", "089123", 60);    // 0.60
+            Call("2024-05-02 12:00", "089123", 60, In);     // 0.06
+            Call("2024-05-03 10:00", "089123", 60, Out, 232, true);     // roaming, no home zone: 0.90
+            Call("2024-05-03 11:00", "089123", 60, In, 232);     // roaming incoming, free and not billed
 
             DbConn.calculatePeriod(May);
             Assert.Equal(new uint[] { 1200, 6000, 600, 9000, 0 }, Read(Cost));
