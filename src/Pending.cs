@@ -20,13 +20,7 @@ namespace tallenor
 
 	#region issue 5: rate plan
 
-	public class FrmTalleNorOutgoingDestination : PendingSubForm { public FrmTalleNorOutgoingDestination(TalleNorForm parent) { } }
 	public class FrmTalleNorRolloverMinutes : PendingSubForm { public FrmTalleNorRolloverMinutes(TalleNorForm parent) { } }
-
-	public partial class FrmTalleNorInOutAddEditNumberPattern
-	{
-		private bool StoreValues() { throw new NotImplementedException(); }
-	}
 
 	public class NativeDateTimePicker : Control
 	{

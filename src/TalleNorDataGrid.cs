@@ -570,7 +570,7 @@ namespace tallenor
 		// call 'on resize' handler -> visible rows depend on control height
 		protected override void OnResize(EventArgs e)
 		{
-
+			calcVisRows();
 			if (normalResize)
 			{
 				doResize();

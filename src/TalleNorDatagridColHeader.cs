@@ -11,7 +11,7 @@ namespace tallenor
 
 		private int m_CellWidth = 0;
 		private int m_ColIdx = -1;
-		private bool m_SortEnabled = false;
+		private bool m_SortEnabled = true;
 		private int m_SortOrder = 0;
 
 		public TalleNorDatagridColHeader()

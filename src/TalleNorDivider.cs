@@ -31,7 +31,7 @@ namespace tallenor
 		private void deleteColors()
 		{
 			// free gdi objects
-			m_brBackground.Dispose();
+			if (m_brBackground != null) m_brBackground.Dispose();
 		}
 
 		public override System.Drawing.Color BackColor
