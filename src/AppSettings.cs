@@ -262,7 +262,7 @@ namespace tallenor
         {
             get
             {
-                if ((m_CurrentProfileID < 0)&&(DbConn.CurrentProfilesDT!=null))
+                if ((m_CurrentProfileID <= 0)&&(DbConn.CurrentProfilesDT!=null))
                 {
                     long tmpID = DbConn.CurrentProfilesDT.CurrentID;
                     if (tmpID < 0)
