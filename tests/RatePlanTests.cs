@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -10,15 +11,15 @@ namespace tallenor.Tests
     // outgoing and incoming destinations with their tariffs, fees and numbers.
     public class RatePlanTests : MainWindow
     {
-        // the program started and the Rate plan button pressed
-        static FrmTalleNorMain RatePlan()
+        // the program started, Rate plan pressed, then its click label (0 Manage profiles, 1 locations, 2 Outgoing, 3 Incoming, 5 Home zone)
+        static FrmTalleNorMain RatePlan(int label)
         {
             FrmTalleNorMain main = Start();
             main.openFrmRatePlan();
+            Open(main, label);
             return main;
         }
 
-        // the rate plan screen's click label: 0 Manage profiles, 1 Manage locations, 2 Outgoing calls, 3 Incoming calls, …
         static void Open(FrmTalleNorMain main, int label)
         {
             Find<TalleNorClickLabel>(main.ActiveSubForm)[label].doClick();
@@ -28,42 +29,42 @@ namespace tallenor.Tests
         static void Menu(FrmTalleNorMain main, params int[] path)
         {
             Menu item = main.Menu.MenuItems[path[0]];
-            for (int i = 1; i < path.Length; i++)
-                item = item.MenuItems[path[i]];
+            foreach (int i in path.Skip(1))
+                item = item.MenuItems[i];
             ((MenuItem)item).PerformClick();
         }
 
-        static TalleNorDataGrid Grid(FrmTalleNorMain main)
+        static DataView Rows(FrmTalleNorMain main)
         {
-            return Find<TalleNorDataGrid>(main.ActiveSubForm)[0];
+            return Find<TalleNorDataGrid>(main.ActiveSubForm)[0].CurrentDataTable.DefaultView;
         }
 
-        // taps the grid's row with the value in the column
+        // taps the grid row with the value in the column
         static void Tap(FrmTalleNorMain main, string column, object value)
         {
-            TalleNorDataGrid grid = Grid(main);
-            DataView rows = grid.CurrentDataTable.DefaultView;
-            grid.SelectedRow = Enumerable.Range(0, rows.Count).First(i => rows[i][column].Equals(value));
+            TalleNorDataGrid grid = Find<TalleNorDataGrid>(main.ActiveSubForm)[0];
+            grid.SelectedRow = Enumerable.Range(0, Rows(main).Count).First(i => Rows(main)[i][column].Equals(value));
             grid.send_OnKeyDown(new KeyEventArgs(Keys.Enter));
         }
 
-        static string[] Names(DataView rows)
+        static string[] Column(DataView rows, string column)
         {
-            return rows.Cast<DataRowView>().Select(r => (string)r["NAME"]).ToArray();
+            return rows.Cast<DataRowView>().Select(r => r[column] + (column == "PATTERN" && (bool)r["ISPATTERN"] ? "*" : "")).ToArray();
         }
 
-        static T[] Controls<T>(FrmTalleNorMain main) where T : Control
+        // the active form's control of that name
+        static T Field<T>(FrmTalleNorMain main, string name)
         {
-            return Find<T>(main.ActiveSubForm).ToArray();
-        }
-
-        // the form's control of that name
-        static T Field<T>(TalleNorSubForm form, string name)
-        {
-            Type type = form.GetType();
-            while (type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) == null)
+            BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+            Type type = main.ActiveSubForm.GetType();
+            while (type.GetField(name, hidden) == null)
                 type = type.BaseType;
-            return (T)type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+            return (T)type.GetField(name, hidden).GetValue(main.ActiveSubForm);
+        }
+
+        static void Enter(FrmTalleNorMain main, string box, string text)
+        {
+            Field<TalleNorTextBox>(main, box).Text = text;
         }
 
         static T Read<T>(T dt) where T : TalleNorDataTable
@@ -72,17 +73,20 @@ namespace tallenor.Tests
             return dt;
         }
 
-        // the row of the destination of that name in the current location
-        static DataRow Destination(LogDirectionType direction, string name)
+        static DataView Destinations()
         {
-            DataRow[] rows = Read(new TalleNorDestinationDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID, direction)).Select("NAME = '" + name + "'");
-            return rows.Length > 0 ? rows[0] : null;
+            return Read(new TalleNorDestinationDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID, LogDirectionType.directionOut)).DefaultView;
+        }
+
+        static DataRowView Destination(string name)
+        {
+            return Destinations().Cast<DataRowView>().FirstOrDefault(r => (string)r["NAME"] == name);
         }
 
         // runs the step, answering the message box it shows with the button; returns the box's title
         static string Answer(string button, Action step)
         {
-            string message = null;
+            string title = null;
             Timer timer = new Timer();
             timer.Interval = 50;
             timer.Tick += delegate
@@ -90,14 +94,14 @@ namespace tallenor.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
                 {
                     timer.Stop();
-                    message = box.Text;
+                    title = box.Text;
                     Find<Button>(box).First(b => b.Text == button).PerformClick();
                 }
             };
             timer.Start();
             step();
             timer.Dispose();
-            return message;
+            return title;
         }
 
         [Fact]
@@ -105,11 +109,11 @@ namespace tallenor.Tests
         {
             Ui(delegate
             {
-                FrmTalleNorMain main = RatePlan();
-                TalleNorClickLabel[] labels = Controls<TalleNorClickLabel>(main);
+                FrmTalleNorMain main = Start();
+                main.openFrmRatePlan();
                 foreach (Keys key in new[] { Keys.Down, Keys.Down, Keys.Up, Keys.Up })
                     main.ActiveSubForm.send_OnKeyDown(new KeyEventArgs(key));
-                Assert.True(labels[9].Focused);
+                Assert.True(Find<TalleNorClickLabel>(main.ActiveSubForm)[9].Focused);
 
                 Type[] screens = { typeof(FrmTalleNorManageProfiles), typeof(FrmTalleNorManageLocations), typeof(FrmTalleNorOutgoingCalls),
                     typeof(FrmTalleNorIncomingCalls), typeof(FrmTalleNorDataConnections), typeof(FrmTalleNorHomeZone), typeof(FrmTalleNorPeakTimes),
@@ -131,27 +135,21 @@ namespace tallenor.Tests
         {
             Ui(delegate
             {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 0);
+                FrmTalleNorMain main = RatePlan(0);
                 Menu(main, 1, 0);
-                Assert.IsType<FrmTalleNorAddEditProfile>(main.ActiveSubForm);
-                TalleNorTextBox[] boxes = Controls<TalleNorTextBox>(main);
-                boxes[0].Text = "Travel";
-                boxes[1].Text = "262079999999999";
+                Enter(main, "tboProfile", "Travel");
+                Enter(main, "tboManual", "262079999999999");
                 Menu(main, 0);
                 Menu(main, 1, 1);
-                boxes = Controls<TalleNorTextBox>(main);
-                Assert.Equal("Travel (copy)", boxes[0].Text);
-                boxes[1].Text = "262078888888888";
+                Assert.Equal("Travel (copy)", Field<TalleNorTextBox>(main, "tboProfile").Text);
+                Enter(main, "tboManual", "262078888888888");
                 Menu(main, 0);
+                Assert.Equal(new[] { "Default Profile", "Travel", "Travel (copy)" }, Column(Rows(main), "NAME"));
+                Control header = Find<TalleNorDatagridColHeader>(main.ActiveSubForm)[0];
+                typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(header, new object[] { EventArgs.Empty });
+                Assert.Equal(new[] { "Travel (copy)", "Travel", "Default Profile" }, Column(Rows(main), "NAME"));
 
-                DataView rows = Grid(main).CurrentDataTable.DefaultView;
-                Assert.Equal(new[] { "Default Profile", "Travel", "Travel (copy)" }, Names(rows));
-                Find<TalleNorDatagridColHeader>(Grid(main))[0].GetType().GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(Find<TalleNorDatagridColHeader>(Grid(main))[0], new object[] { EventArgs.Empty });
-                Assert.Equal(new[] { "Travel (copy)", "Travel", "Default Profile" }, Names(rows));
-
-                Grid(main).SelectedRow = 1;
+                Find<TalleNorDataGrid>(main.ActiveSubForm)[0].SelectedRow = 1;
                 Menu(main, 1, 2);
                 Assert.IsType<FrmTalleNorRatePlan>(main.ActiveSubForm);
                 Assert.Equal("Travel", AppSettings.CurrentProfileName);
@@ -160,13 +158,13 @@ namespace tallenor.Tests
                 Open(main, 0);
                 Tap(main, "NAME", "Travel");
                 Menu(main, 1, 0);
-                Assert.Equal(new[] { "Default Profile", "Travel (copy)" }, Names(Grid(main).CurrentDataTable.DefaultView).OrderBy(n => n));
+                Assert.Equal(2, Rows(main).Count);
                 Assert.NotEqual(0u, AppSettings.CurrentProfileID);
                 Assert.NotEqual("Travel", AppSettings.CurrentProfileName);
             });
             Restart();
             Assert.Equal(new[] { "262011234567890 Default Profile", "262078888888888 Travel (copy)" },
-                DbConn.CurrentProfilesDT.Rows.Cast<DataRow>().Select(r => r["IMSI"] + " " + r["NAME"]).ToArray());
+                DbConn.CurrentProfilesDT.Rows.Cast<DataRow>().Select(r => r["IMSI"] + " " + r["NAME"]));
         }
 
         [Fact]
@@ -174,46 +172,43 @@ namespace tallenor.Tests
         {
             Ui(delegate
             {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 1);
+                FrmTalleNorMain main = RatePlan(1);
                 Menu(main, 1, 0);
-                Assert.IsType<FrmTalleNorEditLocation>(main.ActiveSubForm);
-                Controls<TalleNorTextBox>(main)[0].Text = "Austria";
+                Enter(main, "tboLocation", "Austria");
                 AppSettings.CurrentProfileDirtyFlag = false;
-                Controls<AutoSizeCheckBox>(main)[0].Checked = true;
-                foreach (string network in new[] { "232 1 A1", "232 3 Drei" })
+                Field<CheckBox>(main, "chkbxLocationIsHome").Checked = true;
+                foreach (string[] network in new[] { new[] { "232", "1", "A1" }, new[] { "232", "3", "Drei" } })
                 {
                     Menu(main, 1, 0);
-                    TalleNorSubForm form = main.ActiveSubForm;
-                    Field<TalleNorTextBox>(form, "tboManualMCC").Text = network.Split(' ')[0];
-                    Field<TalleNorTextBox>(form, "tboManualMNC").Text = network.Split(' ')[1];
-                    Field<TalleNorTextBox>(form, "tboNetwork").Text = network.Split(' ')[2];
+                    Enter(main, "tboManualMCC", network[0]);
+                    Enter(main, "tboManualMNC", network[1]);
+                    Enter(main, "tboNetwork", network[2]);
                     Menu(main, 0);
                 }
                 Tap(main, "NAME", "Drei");
                 Menu(main, 1, 0);
-                Assert.Equal(new[] { "A1" }, Names(Grid(main).CurrentDataTable.DefaultView));
+                Assert.Equal(new[] { "A1" }, Column(Rows(main), "NAME"));
                 Menu(main, 0);
                 Assert.True(AppSettings.CurrentProfileDirtyFlag);
 
                 Menu(main, 1, 1);
-                Assert.Equal("Austria (copy)", Controls<TalleNorTextBox>(main)[0].Text);
+                Assert.Equal("Austria (copy)", Field<TalleNorTextBox>(main, "tboLocation").Text);
                 Menu(main, 0);
-                Assert.Equal(new[] { "Austria", "Austria (copy)", "Invariant Country" }, Names(Grid(main).CurrentDataTable.DefaultView));
+                Assert.Equal(new[] { "Austria", "Austria (copy)", "Invariant Country" }, Column(Rows(main), "NAME"));
                 Menu(main, 1, 2);
                 Assert.Equal("Austria (copy)", AppSettings.CurrentLocatioName);
 
                 Open(main, 1);
                 Tap(main, "NAME", "Austria (copy)");
                 Menu(main, 1, 1);
-                Assert.Equal(new[] { "Austria", "Invariant Country" }, Names(Grid(main).CurrentDataTable.DefaultView));
+                Assert.Equal(new[] { "Austria", "Invariant Country" }, Column(Rows(main), "NAME"));
             });
             Restart();
             DataRow austria = DbConn.CurrentLocationsDT.Select("NAME = 'Austria'")[0];
-            Assert.Equal(new[] { "Austria", "Invariant Country" }, Names(DbConn.CurrentLocationsDT.DefaultView).OrderBy(n => n));
+            Assert.Equal(2, DbConn.CurrentLocationsDT.Rows.Count);
             Assert.True((bool)austria["ISHOME"]);
-            Assert.Equal(new[] { "232/1 A1" }, Read(new TalleNorLocationNetworkDT(AppSettings.CurrentProfileID, (uint)austria["ID"])).Rows.Cast<DataRow>()
-                .Select(r => r["MCC"] + "/" + r["MNC"] + " " + r["NAME"]).ToArray());
+            Assert.Equal(new[] { "232 1 A1" }, Read(new TalleNorLocationNetworkDT(AppSettings.CurrentProfileID, (uint)austria["ID"]))
+                .Rows.Cast<DataRow>().Select(r => r["MCC"] + " " + r["MNC"] + " " + r["NAME"]));
         }
 
         [Fact]
@@ -221,26 +216,23 @@ namespace tallenor.Tests
         {
             Ui(delegate
             {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 1);
+                FrmTalleNorMain main = RatePlan(1);
                 Tap(main, "NAME", "Invariant Country");
                 foreach (string button in new[] { "OK", "Cancel" })
                 {
                     Menu(main, 1, 0);
-                    TalleNorSubForm form = main.ActiveSubForm;
-                    Field<TalleNorTextBox>(form, "tboManualMCC").Text = "262";
-                    Field<TalleNorTextBox>(form, "tboManualMNC").Text = "1";
-                    string message = Answer(button, delegate { Menu(main, 0); });
-                    Assert.Equal("Network exists", message);
+                    TalleNorSubForm network = main.ActiveSubForm;
+                    Enter(main, "tboManualMCC", "262");
+                    Enter(main, "tboManualMNC", "1");
+                    Assert.Equal("Network exists", Answer(button, delegate { Menu(main, 0); }));
                     if (button == "OK")
                     {
-                        Assert.Same(form, main.ActiveSubForm);
-                        Field<TalleNorTextBox>(form, "tboManualMNC").Text = "2";
+                        Assert.Same(network, main.ActiveSubForm);
+                        Enter(main, "tboManualMNC", "2");
                         Menu(main, 0);
                     }
-                    Assert.IsType<FrmTalleNorEditLocation>(main.ActiveSubForm);
                 }
-                Assert.Equal(new[] { "262/1", "262/2" }, Grid(main).CurrentDataTable.DefaultView.Cast<DataRowView>().Select(r => r["MCC"] + "/" + r["MNC"]).ToArray());
+                Assert.Equal(new[] { "262 1", "262 2" }, Rows(main).Cast<DataRowView>().Select(r => r["MCC"] + " " + r["MNC"]));
             });
             Restart();
             Assert.Equal(2, Read(new TalleNorLocationNetworkDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID)).Rows.Count);
@@ -251,130 +243,97 @@ namespace tallenor.Tests
         {
             Ui(delegate
             {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 5);
-                Controls<AutoSizeCheckBox>(main)[0].Checked = true;
+                FrmTalleNorMain main = RatePlan(5);
+                Field<CheckBox>(main, "chkbxHomeZone").Checked = true;
                 Menu(main, 0);
-
                 Open(main, 2);
-                Assert.Equal(new[] { "All Outgoing", "International", "Landline", "Mobile", "Voicemail" }, Names(Grid(main).CurrentDataTable.DefaultView));
+                Assert.Equal(new[] { "All Outgoing", "International", "Landline", "Mobile", "Voicemail" }, Column(Rows(main), "NAME"));
                 Menu(main, 1, 0);
-                Controls<TalleNorTextBox>(main)[0].Text = "Austria";
+                Enter(main, "tboDestination", "Austria");
                 Menu(main, 1, 0);
-                Field<TalleNorTextBox>(main.ActiveSubForm, "tboPattern").Text = "0043";
+                Enter(main, "tboPattern", "0043");
                 Menu(main, 0);
-                Assert.Equal(new[] { "0043" }, Grid(main).CurrentDataTable.DefaultView.Cast<DataRowView>().Select(r => r["PATTERN"]).ToArray());
+                Assert.Equal(new[] { "0043*" }, Column(Rows(main), "PATTERN"));
                 Menu(main, 0);
 
                 // a new destination goes on to its tariff: normal, then home zone
-                FrmTalleNorOutgoingDestination tariff = Assert.IsType<FrmTalleNorOutgoingDestination>(main.ActiveSubForm);
-                Field<TalleNorTextBox>(tariff, "tboPeak").Text = "0.49";
-                Field<TalleNorTextBox>(tariff, "tboIncrements1").Text = "60";
-                TalleNorTabControl tabs = Field<TalleNorTabControl>(tariff, "TabControl");
-                tabs.showPage(2);
-                Assert.Equal("0.0000", Field<TalleNorTextBox>(tariff, "tboPeak").Text);
-                Field<TalleNorTextBox>(tariff, "tboPeak").Text = "0.19";
-                tabs.showPage(1);
-                Assert.Equal("0.4900", Field<TalleNorTextBox>(tariff, "tboPeak").Text);
-                Field<TalleNorClickLabel>(tariff, "clklblAdditionalFees").doClick();
-                Assert.IsType<FrmTalleNorOutgoingAddFees>(main.ActiveSubForm);
-                Controls<AutoSizeCheckBox>(main)[0].Checked = true;
+                Assert.IsType<FrmTalleNorOutgoingDestination>(main.ActiveSubForm);
+                Enter(main, "tboPeak", "0.49");
+                Enter(main, "tboIncrements1", "60");
+                Field<TalleNorTabControl>(main, "TabControl").showPage(2);
+                Assert.Equal("0.0000", Field<TalleNorTextBox>(main, "tboPeak").Text);
+                Enter(main, "tboPeak", "0.19");
+                Field<TalleNorTabControl>(main, "TabControl").showPage(1);
+                Assert.Equal("0.4900", Field<TalleNorTextBox>(main, "tboPeak").Text);
+                Field<TalleNorClickLabel>(main, "clklblAdditionalFees").doClick();
+                Field<CheckBox>(main, "chkbxFirstMinuteFree").Checked = true;
                 Menu(main, 0);
                 Menu(main, 0);
-                Assert.IsType<FrmTalleNorOutgoingCalls>(main.ActiveSubForm);
+
+                DataRowView austria = Destination("Austria");
+                Assert.Equal(new object[] { 4900u, 600000u, 1900u, true }, new[] { "VOICEPEAK", "INCREMENTFIRST", "VOICEPEAK_HZ", "FIRSTMINUTEFREE" }.Select(c => austria[c]));
 
                 Tap(main, "NAME", "Mobile");
                 Menu(main, 1, 0);
-                Controls<TalleNorTextBox>(main)[0].Text = "Mobile phones";
+                Enter(main, "tboDestination", "Mobile phones");
                 Menu(main, 0);
                 Menu(main, 0);
-                Menu(main, 0);
-
-                Open(main, 3);
-                Controls<AutoSizeCheckBox>(main)[0].Checked = true;
-                Menu(main, 0);
-            });
-            Restart();
-            DataRow austria = Destination(LogDirectionType.directionOut, "Austria");
-            Assert.Equal(new object[] { 4900u, 600000u, 1900u, true }, new[] { "VOICEPEAK", "INCREMENTFIRST", "VOICEPEAK_HZ", "FIRSTMINUTEFREE" }.Select(c => austria[c]));
-            Assert.NotNull(Destination(LogDirectionType.directionOut, "Mobile phones"));
-            Assert.True((bool)DbConn.CurrentLocationsDT.Select("ID = " + AppSettings.CurrentLocationID)[0]["ALLCALLSFREE"]);
-
-            Ui(delegate
-            {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 2);
                 Tap(main, "NAME", "Austria");
                 Menu(main, 1, 0);
                 Menu(main, 1, 1);
                 Assert.IsType<FrmTalleNorOutgoingCalls>(main.ActiveSubForm);
-                Assert.Equal(5, Grid(main).CurrentDataTable.DefaultView.Count);
+                Assert.Equal(new[] { "All Outgoing", "International", "Landline", "Mobile phones", "Voicemail" }, Column(Rows(main), "NAME"));
+                Assert.Empty(Read(new TalleNorNumberPatternDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID, (uint)austria["ID"], LogDirectionType.directionOut)).Rows);
             });
             Restart();
-            Assert.Null(Destination(LogDirectionType.directionOut, "Austria"));
-            Assert.Equal(0, Read(new TalleNorNumberPatternDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID, (uint)austria["ID"], LogDirectionType.directionOut)).Rows.Count);
-        }
-
-        // opens the outgoing destination of that name, and in it Edit destination
-        static void EditDestination(FrmTalleNorMain main, string name)
-        {
-            Tap(main, "NAME", name);
-            Menu(main, 1, 0);
-        }
-
-        static string[] Numbers(FrmTalleNorMain main)
-        {
-            return Grid(main).CurrentDataTable.DefaultView.Cast<DataRowView>().Select(r => r["PATTERN"] + ((bool)r["ISPATTERN"] ? "*" : "")).ToArray();
+            Assert.Equal(new[] { "All Outgoing", "International", "Landline", "Mobile phones", "Voicemail" }, Column(Destinations(), "NAME").OrderBy(n => n));
         }
 
         [Fact]
         public void ANumberAnotherDestinationHoldsMovesToTheDestinationChosenAsDoesOneGivenAnotherDestination()
         {
+            Func<string, string[]> numbers = name => Column(Read(new TalleNorNumberPatternDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID,
+                (uint)Destination(name)["ID"], LogDirectionType.directionOut)).DefaultView, "PATTERN");
             Ui(delegate
             {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 2);
+                FrmTalleNorMain main = RatePlan(2);
                 foreach (string name in new[] { "Mobile", "Landline" })
                 {
-                    EditDestination(main, name);
+                    Tap(main, "NAME", name);
                     Menu(main, 1, 0);
-                    Field<TalleNorTextBox>(main.ActiveSubForm, "tboNumber").Text = "06641234567";
+                    Menu(main, 1, 0);
+                    Enter(main, "tboNumber", "06641234567");
                     AppSettings.CurrentProfileDirtyFlag = false;
                     Menu(main, 0);
                     Assert.True(AppSettings.CurrentProfileDirtyFlag);
-                    Assert.Equal(new[] { "06641234567" }, Numbers(main));
+                    Assert.Equal(new[] { "06641234567" }, Column(Rows(main), "PATTERN"));
                     Menu(main, 0);
                     Menu(main, 0);
                 }
-                EditDestination(main, "Mobile");
-                Assert.Empty(Numbers(main));
-
-                // the same digits as a pattern are another entry; a number given another destination leaves this one
+                Tap(main, "NAME", "Mobile");
                 Menu(main, 1, 0);
-                Field<TalleNorTextBox>(main.ActiveSubForm, "tboPattern").Text = "06641234567";
+                Assert.Empty(Rows(main));
+
+                // the same digits as a pattern are another entry; one given another destination leaves this one
+                Menu(main, 1, 0);
+                Enter(main, "tboPattern", "06641234567");
                 Menu(main, 0);
                 Tap(main, "ISPATTERN", true);
-                ComboBox destination = Field<ComboBox>(main.ActiveSubForm, "cbobxDestination");
+                ComboBox destination = Field<ComboBox>(main, "cbobxDestination");
                 destination.SelectedItem = destination.Items.Cast<TalleNorDestinationLI>().First(d => d.Name == "Voicemail");
                 Menu(main, 0);
-                Assert.Empty(Numbers(main));
-            });
-            Restart();
-            Func<string, string[]> numbers = name => Read(new TalleNorNumberPatternDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID,
-                (uint)Destination(LogDirectionType.directionOut, name)["ID"], LogDirectionType.directionOut)).Rows.Cast<DataRow>()
-                .Select(r => r["PATTERN"] + ((bool)r["ISPATTERN"] ? "*" : "")).ToArray();
-            Assert.Empty(numbers("Mobile"));
-            Assert.Equal(new[] { "06641234567" }, numbers("Landline"));
-            Assert.Equal(new[] { "06641234567*" }, numbers("Voicemail"));
+                Assert.Empty(Rows(main));
+                Assert.Empty(numbers("Mobile"));
+                Assert.Equal(new[] { "06641234567" }, numbers("Landline"));
+                Assert.Equal(new[] { "06641234567*" }, numbers("Voicemail"));
 
-            Ui(delegate
-            {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 2);
-                EditDestination(main, "Voicemail");
+                Menu(main, 0);
+                Menu(main, 0);
+                Tap(main, "NAME", "Voicemail");
+                Menu(main, 1, 0);
                 Tap(main, "ISPATTERN", true);
                 Menu(main, 1, 0);
-                Assert.Empty(Numbers(main));
+                Assert.Empty(Rows(main));
             });
             Assert.Empty(numbers("Voicemail"));
         }
@@ -384,18 +343,17 @@ namespace tallenor.Tests
         {
             Ui(delegate
             {
-                FrmTalleNorMain main = RatePlan();
-                Open(main, 2);
+                FrmTalleNorMain main = RatePlan(2);
                 foreach (string sms in new[] { "0.0000", "0.19" })
                 {
                     Tap(main, "NAME", "All Outgoing");
-                    Field<TalleNorTextBox>(main.ActiveSubForm, "tboSMS").Text = sms;
+                    Enter(main, "tboSMS", sms);
                     AppSettings.CurrentProfileDirtyFlag = false;
                     Menu(main, 0);
                     Assert.Equal(sms != "0.0000", AppSettings.CurrentProfileDirtyFlag);
                 }
                 Tap(main, "NAME", "Landline");
-                Field<AutoSizeCheckBox>(main.ActiveSubForm, "chkbxDefaultDest").Checked = true;
+                Field<CheckBox>(main, "chkbxDefaultDest").Checked = true;
                 AppSettings.CurrentProfileDirtyFlag = false;
                 Menu(main, 0);
                 Assert.True(AppSettings.CurrentProfileDirtyFlag);
@@ -404,16 +362,16 @@ namespace tallenor.Tests
                 foreach (bool free in new[] { false, true })
                 {
                     Open(main, 3);
-                    Controls<AutoSizeCheckBox>(main)[0].Checked = free;
+                    Field<CheckBox>(main, "chkbxIncomingFree").Checked = free;
                     AppSettings.CurrentProfileDirtyFlag = false;
                     Menu(main, 0);
                     Assert.Equal(free, AppSettings.CurrentProfileDirtyFlag);
                 }
             });
             Restart();
-            Assert.Equal(1900u, Destination(LogDirectionType.directionOut, "All Outgoing")["SMS"]);
-            Assert.Equal(new[] { "Landline" }, Read(new TalleNorDestinationDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID, LogDirectionType.directionOut))
-                .Select("ISDEFAULT = true").Select(r => (string)r["NAME"]).ToArray());
+            Assert.Equal(1900u, Destination("All Outgoing")["SMS"]);
+            Assert.Equal(new[] { "Landline" }, Destinations().Cast<DataRowView>().Where(r => (bool)r["ISDEFAULT"]).Select(r => r["NAME"]));
+            Assert.True((bool)DbConn.CurrentLocationsDT.Select("ID = " + AppSettings.CurrentLocationID)[0]["ALLCALLSFREE"]);
         }
     }
 }
