@@ -18,35 +18,6 @@ namespace tallenor
 
 	#endregion
 
-	#region issue 5: rate plan
-
-	public class FrmTalleNorRolloverMinutes : PendingSubForm { public FrmTalleNorRolloverMinutes(TalleNorForm parent) { } }
-
-	public class NativeDateTimePicker : Control
-	{
-		public uint Format { set { } }
-		public string CustomFormat { set { } }
-		public bool ShowUpDown { set { } }
-		public void Create() { }
-		public DateTime Value { get; set; }
-		public uint TimeInSeconds { get; set; }
-	}
-
-	public class TimeInterval : Control
-	{
-		public NativeDateTimePicker Start { get { return null; } }
-		public NativeDateTimePicker End { get { return null; } }
-	}
-
-	public class TalleNorIncrementDataTime
-	{
-		public TalleNorIncrementDataTime(long amount, bool isByte) { }
-		public long Amount { get { return 0; } }
-		public bool isByte { get { return false; } }
-	}
-
-	#endregion
-
 	#region issue 7: bill, status display and preferences
 
 	public class TalleNorStatusDisplay : Control { }

@@ -120,7 +120,6 @@ namespace tallenor.Tests
                     typeof(FrmTalleNorHolidays), typeof(FrmTalleNorIncludedMinutes), typeof(FrmTalleNorBillingPreferences) };
                 for (int i = 0; i < screens.Length; i++)
                 {
-                    if (i == 6) continue; // XXX peak times: issue 5b
                     Open(main, i);
                     Assert.IsType(screens[i], main.ActiveSubForm);
                     Menu(main, 0);
