@@ -18,17 +18,6 @@ namespace tallenor
 
 	#endregion
 
-	#region issue 5: rate plan
-
-	public class FrmTalleNorOutgoingDestination : PendingSubForm { public FrmTalleNorOutgoingDestination(TalleNorForm parent) { } }
-
-	public partial class FrmTalleNorInOutAddEditNumberPattern
-	{
-		private bool StoreValues() { throw new NotImplementedException(); }
-	}
-
-	#endregion
-
 	#region issue 8: setup
 
 	public class FrmTalleNorSetupWizard : TalleNorSubForm
