@@ -50,6 +50,25 @@ namespace tallenor.Tests
         }
 
         [Fact]
+        public void AcdCommand4ReloadsTheOpenCallLogWithTheCallsImportedMeanwhile()
+        {
+            PhoneLog("CALL {0}-01 08:15:00 OUT 0301234567 125");
+            Ui(delegate
+            {
+                FrmTalleNorMain main;
+                OpenCallLog(out main);
+                PhoneLog("CALL {0}-02 09:00:00 IN 0891234567 42");
+                DbConn.tallenor_importPhoneLogIntoCallLog(AppSettings.CurrentProfileID, AppSettings.ImsiMCC, AppSettings.ImsiMNC, true, DateTime.Now.Month, DateTime.Now.Year);
+                Assert.Equal(1, DbConn.CurrentCallLogDT.RowCount);
+
+                Registry.CC_2_0_RegSetValue("AcdCommand", 4);
+                main.checkAcdCommandChange();
+                Assert.Equal(2, DbConn.CurrentCallLogDT.RowCount);
+                Assert.Equal(0, Registry.CC_2_0_RegGetValue("AcdCommand", -1));
+            });
+        }
+
+        [Fact]
         public void CallDetailsGoToTheNextAndPreviousCallMoveTheNumberToAnotherDestinationSetHomeZoneAndDelete()
         {
             PhoneLog("CALL {0}-01 08:15:00 OUT 0301234567 125", "CALL {0}-02 12:00:30 IN 0891234567 42", "DATA {0}-03 07:30:00 GPRS 1000 2000 60");
