@@ -46,6 +46,14 @@ namespace tallenor.Tests
                 Assert.Equal(new[] { "All", "Current" }, period.Items.Cast<object>().Select(p => p.ToString()).ToArray());
                 Assert.Equal(1, period.SelectedIndex);
                 Assert.Equal("4  170000, 2 Anna 0, 1 Anna 0, 1 0301234567 0", Shown("TYPE WHO BYTES"));
+
+                // the graph tab: a bar for the outgoing and the incoming call
+                Find<TalleNorTabControl>(log)[0].showPage(2);
+                TalleNorDataGraph graph = Find<TalleNorDataGraph>(log)[0];
+                System.Drawing.Bitmap painted = new System.Drawing.Bitmap(graph.Width, graph.Height);
+                graph.DrawToBitmap(painted, new System.Drawing.Rectangle(0, 0, graph.Width, graph.Height));
+                Func<System.Drawing.Color, bool> drawn = color => Enumerable.Range(0, graph.Width).Any(x => Enumerable.Range(0, graph.Height).Any(y => painted.GetPixel(x, y).ToArgb() == color.ToArgb()));
+                Assert.True(drawn(globals.ColorBarOut) && drawn(globals.ColorBarIn));
             });
         }
 
