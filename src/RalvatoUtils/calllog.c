@@ -149,27 +149,11 @@ int tallenor_importPhoneLogIntoCallLog(uint32_t profileID, uint16_t mcc, uint16_
 	return ok ? ERROR_SUCCESS : ERROR_ACCESS_DENIED;
 }
 
-/* a string as UTF-8 (malloc'd) */
-static char *utf8(const WCHAR *s)
-{
-	char *u = malloc(wcs_len(s) * 3 + 1), *o = u;
-	for (; s && *s; s++) {
-		uint32_t c = *s;
-		if (c >= 0xD800 && c < 0xDC00 && s[1] >= 0xDC00 && s[1] < 0xE000) c = 0x10000 + ((c - 0xD800) << 10) + (*++s - 0xDC00);
-		if (c < 0x80) *o++ = c;
-		else if (c < 0x800) o += sprintf(o, "%c%c", 0xC0 | c >> 6, 0x80 | (c & 0x3F));
-		else if (c < 0x10000) o += sprintf(o, "%c%c%c", 0xE0 | c >> 12, 0x80 | (c >> 6 & 0x3F), 0x80 | (c & 0x3F));
-		else o += sprintf(o, "%c%c%c%c", 0xF0 | c >> 18, 0x80 | (c >> 12 & 0x3F), 0x80 | (c >> 6 & 0x3F), 0x80 | (c & 0x3F));
-	}
-	*o = 0;
-	return u;
-}
-
 int tallenor_writeCallLogToCSV(uint32_t profileID, const WCHAR *filename, int lang)
 {
 	static const char *types[] = { "", "CALL", "SMS", "MMS", "DATA", "VOIP" }, *dirs[] = { "", "IN", "OUT", "MISSED" };
 	static const TallenorDateTimeType all = { -1 };
-	char sep = lang == 1 ? ';' : ',', *path = utf8(filename);
+	char sep = lang == 1 ? ';' : ',', *path = wcs_to_utf8(filename);
 	uint32_t scale = 1;
 	Table t;
 	tbl_load(0, TABLEID_PROFILES, &t);
@@ -200,7 +184,7 @@ int tallenor_writeCallLogToCSV(uint32_t profileID, const WCHAR *filename, int la
 			in = r->lun.data.bytesIn;
 			out = r->lun.data.bytesOut;
 		}
-		char *number = utf8(r->all.number), *name = utf8(contact);
+		char *number = wcs_to_utf8(r->all.number), *name = wcs_to_utf8(contact);
 		fprintf(f, "%04d-%02d-%02d%c%02d:%02d:%02d%c%s%c%s%c%s%c\"", d->year, d->month, d->day, sep, d->hour, d->minute,
 			d->second, sep, types[r->all.type], sep, dirs[dir], sep, number, sep);
 		for (char *c = name; *c; c++) {

@@ -1,8 +1,7 @@
 /*
  * RalvatoUtils: CymeLin's own native library (RalvatoUtils.dll of src/tallenor/DbConn.cs). This file: the
  * database, its tables and handles, and what the program asks of it (profiles, locations, destinations,
- * number lookup ...). device.c answers the app folder and the phone, calllog.c the call log; pending.c stands in
- * for the functions of issues still open.
+ * number lookup ...). device.c answers the app folder and the phone, calllog.c the call log.
  *
  * Storage: one text file per table and profile in the app folder (tallenor_getAppPath), named
  * db_<profileID>_<table>.txt (the profiles table: db_0_profiles.txt), so the data survives a restart. Its first
@@ -193,17 +192,28 @@ WCHAR *utf8_to_wcs(const char *s)
 	return w;
 }
 
-static void put_str(FILE *f, const WCHAR *s)
+char *wcs_to_utf8(const WCHAR *s)
 {
+	char *u = malloc(wcs_len(s) * 3 + 1), *o = u;
 	for (; s && *s; s++) {
 		uint32_t c = *s;
 		if (c >= 0xD800 && c < 0xDC00 && s[1] >= 0xDC00 && s[1] < 0xE000) c = 0x10000 + ((c - 0xD800) << 10) + (*++s - 0xDC00);
-		if (c == '\\' || c == '\t' || c == '\n' || c == '\r') fprintf(f, "\\%c", c == '\t' ? 't' : c == '\n' ? 'n' : c == '\r' ? 'r' : '\\');
-		else if (c < 0x80) fputc(c, f);
-		else if (c < 0x800) fprintf(f, "%c%c", 0xC0 | c >> 6, 0x80 | (c & 0x3F));
-		else if (c < 0x10000) fprintf(f, "%c%c%c", 0xE0 | c >> 12, 0x80 | (c >> 6 & 0x3F), 0x80 | (c & 0x3F));
-		else fprintf(f, "%c%c%c%c", 0xF0 | c >> 18, 0x80 | (c >> 12 & 0x3F), 0x80 | (c >> 6 & 0x3F), 0x80 | (c & 0x3F));
+		if (c < 0x80) *o++ = c;
+		else if (c < 0x800) o += sprintf(o, "%c%c", 0xC0 | c >> 6, 0x80 | (c & 0x3F));
+		else if (c < 0x10000) o += sprintf(o, "%c%c%c", 0xE0 | c >> 12, 0x80 | (c >> 6 & 0x3F), 0x80 | (c & 0x3F));
+		else o += sprintf(o, "%c%c%c%c", 0xF0 | c >> 18, 0x80 | (c >> 12 & 0x3F), 0x80 | (c >> 6 & 0x3F), 0x80 | (c & 0x3F));
 	}
+	*o = 0;
+	return u;
+}
+
+static void put_str(FILE *f, const WCHAR *s)
+{
+	char *u = wcs_to_utf8(s), *p = u;
+	for (; *p; p++)
+		if (*p == '\\' || *p == '\t' || *p == '\n' || *p == '\r') fprintf(f, "\\%c", *p == '\t' ? 't' : *p == '\n' ? 'n' : *p == '\r' ? 'r' : '\\');
+		else fputc(*p, f);
+	free(u);
 }
 
 static char *unescape(char *s)

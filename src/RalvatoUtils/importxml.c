@@ -73,19 +73,6 @@ static const struct { const char *name; int table; const Attr *a; int n; size_t 
 	{ "locationData", TABLEID_LOCDATA, N(a_data), offsetof(LocationDataRecord, fk_locationID) },
 	{ "destination", TABLEID_DESTINATION, N(a_destination), offsetof(DestinationRecord, fk_locationID) } };
 
-static char *wcs_to_utf8(const WCHAR *s)
-{
-	char *u = malloc(wcs_len(s) * 3 + 1), *o = u;
-	for (; s && *s; s++) {
-		uint32_t c = *s;
-		if (c < 0x80) *o++ = c;
-		else if (c < 0x800) { *o++ = 0xC0 | c >> 6; *o++ = 0x80 | (c & 0x3F); }
-		else { *o++ = 0xE0 | c >> 12; *o++ = 0x80 | (c >> 6 & 0x3F); *o++ = 0x80 | (c & 0x3F); }
-	}
-	*o = 0;
-	return u;
-}
-
 /* "12.345" in units of 10^-decimals (digits beyond them are cut off) */
 static uint32_t money(const char *s, int decimals)
 {

@@ -231,7 +231,14 @@ size_t wcs_len(const WCHAR *s);
 int wcs_cmp(const WCHAR *a, const WCHAR *b);
 WCHAR *wcs_dup(const WCHAR *s);
 WCHAR *utf8_to_wcs(const char *s);		/* malloc'd */
+char *wcs_to_utf8(const WCHAR *s);		/* malloc'd, surrogate pairs joined */
 WCHAR *std_number(const WCHAR *number);	/* malloc'd: what tallenor_standardizeNumber returns */
+
+/* db.c functions other files call */
+int tallenor_getLocation(uint32_t profileID, uint16_t mcc, uint16_t mnc, LocationRecord *precord);
+int tallenor_getDestinationIDByNumber(uint32_t *destinationID, uint32_t profileID, uint32_t locationID, uint32_t direction, const WCHAR *number);
+int tallenor_getDataConnectionIDByType(uint32_t *connectionID, uint32_t profileID, uint32_t locationID, DataConnectionType type);
+int tallenor_setDirtyFlag(uint32_t profileID, BOOL flag);
 
 /* device.c */
 void app_path(char *buf, size_t len);	/* the folder of this library, with a trailing '/' */

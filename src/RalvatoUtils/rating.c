@@ -1,6 +1,6 @@
 /*
- * RalvatoUtils: the bill. tallenor_calculatePeriod rates every call-log record of a billing period (the rules of
- * RATING.md in the team's notes), writes the costs back into the call log and stores the period's PeriodRecord
+ * RalvatoUtils: the bill. tallenor_calculatePeriod rates every call-log record of a billing period by the profile's
+ * rate plan, writes the costs back into the call log and stores the period's PeriodRecord
  * in the PERIODVALUES table (one record per year and month, the month the period is named after: the month of
  * its end); tallenor_getPeriodByDate reads that record back.
  * Where the rules say nothing, this file chooses:
@@ -29,11 +29,6 @@
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
-
-int tallenor_getLocation(uint32_t profileID, uint16_t mcc, uint16_t mnc, LocationRecord *precord);
-int tallenor_getDestinationIDByNumber(uint32_t *destinationID, uint32_t profileID, uint32_t locationID, uint32_t direction, const WCHAR *number);
-int tallenor_getDataConnectionIDByType(uint32_t *connectionID, uint32_t profileID, uint32_t locationID, DataConnectionType type);
-int tallenor_setDirtyFlag(uint32_t profileID, BOOL flag);
 
 #define UNLIMITED 0xFFFFFFFFu
 enum { ANYTIME, PEAK, OFFPEAK, WEEKEND };
