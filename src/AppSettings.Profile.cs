@@ -135,6 +135,7 @@ namespace tallenor
                 CurrentLocationHolidayIsOffpeak = (bool)dr["HOLIDAYISOFFPEAK"];
                 CurrentLocationAllCallsFree = (bool)dr["ALLCALLSFREE"];
             }
+            RefreshStatusDisplay = true;
         }
 
         /// <summary>

@@ -97,11 +97,7 @@ namespace tallenor
             start.year = -1;
             if (Period.Year >= 0)
             {
-                // the period's first day, as TalleNorPeriod.DateDescription computes it
-                DateTime first = new DateTime(Period.Year, Period.Month, AppSettings.BillingDate).AddMonths(AppSettings.BillingDate != 1 ? -1 : 0);
-                start.year = first.Year;
-                start.month = first.Month;
-                start.day = first.Day;
+                start = DbConn.DateTimeType(Period.Start);
             }
             Clear();
             IntPtr hdb = DbConn.tallenor_openSorted_CallLog(ProfileID, DbConn.SORTBY_DATETIME_DESC, (int)LogRecordType.logRecordAll, ref start, false, IntPtr.Zero);
@@ -114,7 +110,7 @@ namespace tallenor
                 foreach (DataColumn column in Columns)
                     dr[column] = (column.DataType == typeof(string)) ? (object)"" : Convert.ChangeType(0, column.DataType);
                 dr["ID"] = all.id;
-                dr["DATETIME"] = new DateTime(all.datetime.year, all.datetime.month, all.datetime.day, all.datetime.hour, all.datetime.minute, all.datetime.second).ToFileTimeUtc();
+                dr["DATETIME"] = DbConn.DateTimeOf(all.datetime).ToFileTimeUtc();
                 dr["TYPE"] = (uint)all.type;
                 dr["COST"] = all.cost;
                 dr["MCC"] = all.mcc;
@@ -123,7 +119,7 @@ namespace tallenor
                 dr["HOMEZONE"] = all.homezone;
                 dr["ISCALCULATED"] = all.isCalculated;
                 dr["FK_BILLINGBASEID"] = all.fk_billingbaseID;
-                dr["NUMBER"] = Marshal.PtrToStringUni(all.number) ?? "";
+                dr["NUMBER"] = (all.number == IntPtr.Zero) ? "" : Marshal.PtrToStringUni(all.number);
                 IntPtr contact = IntPtr.Zero;
                 if (all.type == LogRecordType.logRecordVoice)
                 {
@@ -154,7 +150,7 @@ namespace tallenor
                 }
                 // the contact's name, else the number
                 string who = Marshal.PtrToStringUni(contact);
-                dr["WHO"] = String.IsNullOrEmpty(who) ? dr["NUMBER"] : who;
+                dr["WHO"] = (who == null || who == "") ? dr["NUMBER"] : who;
                 dr["WHOSORT"] = dr["WHO"];
                 Rows.Add(dr);
             }

@@ -520,7 +520,7 @@ namespace tallenor
 				VScrollbar.Maximum=rowcount;
 				VScrollbar.Minimum=0;
 				VScrollbar.SmallChange=1;
-				VScrollbar.LargeChange=Math.Max(VisRows,0);	// Mono: none below 0 (the rows are counted at the first paint)
+				VScrollbar.LargeChange=VisRows;
 				// if new range is smaller than current scrollvalue, update
 				if (VScrollbar.Value>VScrollbar.Maximum)
 				{

@@ -47,13 +47,21 @@ namespace tallenor.Tests
                 Assert.Equal(1, period.SelectedIndex);
                 Assert.Equal("4  170000, 2 Anna 0, 1 Anna 0, 1 0301234567 0", Shown("TYPE WHO BYTES"));
 
-                // the graph tab: a bar for the outgoing and the incoming call
-                Find<TalleNorTabControl>(log)[0].showPage(2);
+                // period "All", then a click on the graph tab: it stays marked, and the graph paints a bar for the
+                // outgoing and the incoming call (it paints "All" too, as the current period), and back to the table
+                period.SelectedIndex = 0;
                 TalleNorDataGraph graph = Find<TalleNorDataGraph>(log)[0];
                 System.Drawing.Bitmap painted = new System.Drawing.Bitmap(graph.Width, graph.Height);
                 graph.DrawToBitmap(painted, new System.Drawing.Rectangle(0, 0, graph.Width, graph.Height));
+                TalleNorTabButton[] tabs = Find<TalleNorTabButton>(Find<TalleNorTabControl>(log)[0]).ToArray();
+                tabs[1].doMouseDown(); tabs[1].doClick(); tabs[1].doMouseUp();
+                Assert.True(tabs[1].BtnState && !tabs[0].BtnState);
+                graph.DrawToBitmap(painted, new System.Drawing.Rectangle(0, 0, graph.Width, graph.Height));
                 Func<System.Drawing.Color, bool> drawn = color => Enumerable.Range(0, graph.Width).Any(x => Enumerable.Range(0, graph.Height).Any(y => painted.GetPixel(x, y).ToArgb() == color.ToArgb()));
                 Assert.True(drawn(globals.ColorBarOut) && drawn(globals.ColorBarIn));
+                tabs[0].doMouseDown(); tabs[0].doClick(); tabs[0].doMouseUp();
+                Assert.True(tabs[0].BtnState && !tabs[1].BtnState);
+                Assert.Equal("All", period.Items[0].ToString());
             });
         }
 

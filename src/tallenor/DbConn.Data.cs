@@ -94,12 +94,24 @@ namespace tallenor
                 }
                 else if (value is TallenorDateTime.TallenorDateTimeType)
                 {
-                    TallenorDateTime.TallenorDateTimeType dt = (TallenorDateTime.TallenorDateTimeType)value;
-                    value = new DateTime(dt.year, dt.month, dt.day, dt.hour, dt.minute, dt.second).ToFileTimeUtc();
+                    value = DateTimeOf((TallenorDateTime.TallenorDateTimeType)value).ToFileTimeUtc();
                 }
                 DataColumn column = dr.Table.Columns[ColumnName(field)];
                 dr[column] = Convert.ChangeType(value, column.DataType);
             }
+        }
+
+        internal static DateTime DateTimeOf(TallenorDateTime.TallenorDateTimeType dt)
+        {
+            return new DateTime(dt.year, dt.month, dt.day, dt.hour, dt.minute, dt.second);
+        }
+
+        internal static TallenorDateTime.TallenorDateTimeType DateTimeType(DateTime date)
+        {
+            TallenorDateTime.TallenorDateTimeType dt = new TallenorDateTime.TallenorDateTimeType();
+            dt.year = date.Year; dt.month = date.Month; dt.day = date.Day;
+            dt.hour = date.Hour; dt.minute = date.Minute; dt.second = date.Second;
+            return dt;
         }
 
         private static T RowToRecord<T>(DataRow dr) where T : struct
@@ -118,11 +130,7 @@ namespace tallenor
                 }
                 else if (field.FieldType == typeof(TallenorDateTime.TallenorDateTimeType))
                 {
-                    DateTime date = DateTime.FromFileTimeUtc((long)value);
-                    TallenorDateTime.TallenorDateTimeType dt = new TallenorDateTime.TallenorDateTimeType();
-                    dt.year = date.Year; dt.month = date.Month; dt.day = date.Day;
-                    dt.hour = date.Hour; dt.minute = date.Minute; dt.second = date.Second;
-                    value = dt;
+                    value = DateTimeType(DateTime.FromFileTimeUtc((long)value));
                 }
                 else
                 {

@@ -5,23 +5,12 @@ namespace tallenor
 
     public partial class DbConn
     {
-        private static TallenorDateTime.TallenorDateTimeType DateTimeType(DateTime date)
-        {
-            TallenorDateTime.TallenorDateTimeType dt = new TallenorDateTime.TallenorDateTimeType();
-            dt.year = date.Year; dt.month = date.Month; dt.day = date.Day;
-            dt.hour = date.Hour; dt.minute = date.Minute; dt.second = date.Second;
-            return dt;
-        }
-
-        // Calculates the costs of the billing period of the current profile (from its billing day, as
-        // TalleNorPeriod.DateDescription) and stores them; the profile is no longer dirty.
+        // Calculates the costs of the billing period of the current profile and stores them; the profile is no
+        // longer dirty.
         public static PeriodRecord calculatePeriod(TalleNorPeriod period)
         {
             Cursor.Current = Cursors.WaitCursor;
-            int billingDay = AppSettings.BillingDate;
-            DateTime start = new DateTime(period.Year, period.Month, billingDay, 0, 0, 0);
-            if (billingDay != 1)
-                start = start.AddMonths(-1);
+            DateTime start = period.Start;
             TallenorDateTime.TallenorDateTimeType from = DateTimeType(start), to = DateTimeType(start.AddMonths(1).AddSeconds(-1));
             PeriodRecord pr = new PeriodRecord();
             CallRecord(IntPtr.Zero, TABLEID_PERIODVALUES, ref pr,

@@ -116,12 +116,11 @@ namespace tallenor
         }
 
         /// <summary>
-        /// adds a new profile (billing day 1, 4 decimals)
+        /// adds a new profile (billing day 1)
         /// </summary>
         protected override bool AddEmptyRecord(ref long ID, IntPtr DbHandle)
         {
             DataRow dr = NewRow();
-            dr["DECIMALS"] = 4;
             dr["BILLINGPERIODSTART"] = 1;
             bool result = DbConn.AddRecordRow<ProfileRecord>(dr, DbHandle, TABLEID, ref ID);
             if (result)

@@ -36,6 +36,9 @@ namespace tallenor
             btnTab2 = new TalleNorTabButton();
             btnTab1.Parent = this;
             btnTab2.Parent = this;
+            // the tab of the current page stays pressed when the mouse button is released
+            btnTab1.ToogleAndHold = true;
+            btnTab2.ToogleAndHold = true;
             btnTab1.Click += new EventHandler(btnTab1_Click);
             btnTab2.Click += new EventHandler(btnTab2_Click);
             BackColor = globals.ColorBackground;

@@ -148,16 +148,8 @@ namespace tallenor
 			CreateMemoryBitmap();
 			OffGraphics.FillRectangle(m_brBkg, 0, 0, Width, Height);
 
-			DateTime start = new DateTime(Year, Month, 1);
-			try
-			{
-				start = new DateTime(Year, Month, BillingDate);
-			}
-			catch
-			{
-			}
-			if(BillingDate != 1)
-				start = start.AddMonths(-1);
+			// the billing period shown (of the "All" period: the current one)
+			DateTime start = ((Year < 0) ? TalleNorPeriod.ByDate(DateTime.Now) : new TalleNorPeriod(Year, Month)).Start;
 			int days = (start.AddMonths(1) - start).Days;
 
 			// count the records of each day and kind (in, out, missed, data)

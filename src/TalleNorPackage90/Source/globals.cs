@@ -910,19 +910,13 @@ namespace tallenor
             IntPtr hdb = DbConn.tallenor_openSorted_CallLog(AppSettings.CurrentProfileID, DbConn.SORTBY_DATETIME_ASC, (int)LogRecordType.logRecordAll, ref all, false, IntPtr.Zero);
             LogRecord record = new LogRecord();
             if (DbConn.CallRecord(hdb, DbConn.TABLEID_CALLLOG, ref record, DbConn.tallenor_getNextRecord))
-                oldest = new DateTime(Math.Min(now.Ticks, new DateTime(record.all.datetime.year, record.all.datetime.month, record.all.datetime.day).Ticks));
+                oldest = new DateTime(Math.Min(now.Ticks, DbConn.DateTimeOf(record.all.datetime).Ticks));
             DbConn.tallenor_close(hdb, DbConn.TABLEID_CALLLOG);
 
-            // a date from the billing day on belongs to the period named after the next month
-            int billingDay = AppSettings.BillingDate;
-            if (billingDay != 1 && now.Day >= billingDay)
-                now = now.AddMonths(1);
-            if (billingDay != 1 && oldest.Day >= billingDay)
-                oldest = oldest.AddMonths(1);
-
             System.Collections.ArrayList items = new System.Collections.ArrayList();
-            for (DateTime month = new DateTime(oldest.Year, oldest.Month, 1); month <= now; month = month.AddMonths(1))
-                items.Add(new TalleNorPeriod(month.Year, month.Month));
+            TalleNorPeriod last = TalleNorPeriod.ByDate(now);
+            for (TalleNorPeriod per = TalleNorPeriod.ByDate(oldest); per.Compare(per, last) <= 0; per.AddMonths(1))
+                items.Add(new TalleNorPeriod(per.Year, per.Month));
             items.Sort(new TalleNorPeriod(p2 ? TalleNorPeriod.SortOrder.DESC : TalleNorPeriod.SortOrder.ASC));
             cbobx.Items.AddRange(items.ToArray());
         }

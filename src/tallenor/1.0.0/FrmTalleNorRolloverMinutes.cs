@@ -107,9 +107,7 @@ namespace tallenor
 		private void readRollover()
 		{
 			DbConn.readCurrentRolloverDT();
-			DateTime now = DateTime.Now;
-			if(AppSettings.BillingDate != 1 && now.Day >= AppSettings.BillingDate)
-				now = now.AddMonths(1);	// the period named after the month it ends in
+			TalleNorPeriod now = TalleNorPeriod.ByDate(DateTime.Now);
 			if(CurrentDataTable.Select("YEAR = " + now.Year + " AND MONTH = " + now.Month).Length == 0)
 			{
 				long ID = -1;

@@ -51,12 +51,7 @@ namespace tallenor
 				{
 
 
-					int billingDay = AppSettings.BillingDate;
-
-					DateTime now = new DateTime(DateTime.Now.Ticks);
-
-					if (billingDay != 1 && now.Day >= billingDay)
-						now = now.AddMonths(1); // switch to next month
+					TalleNorPeriod now = ByDate(DateTime.Now);
 
 
 					if (this.Year == (int)now.Year && this.Month == (int)now.Month)
@@ -88,17 +83,12 @@ namespace tallenor
 			{
 				string s = "";
 
-				int billingDay = AppSettings.BillingDate;
-
 				DateTime start = new DateTime();
 				DateTime end = new DateTime();
 
 				try
 				{
-					start = new DateTime(this.Year, this.Month, billingDay, 0, 0, 0);
-
-					if (billingDay != 1)
-						start = start.AddMonths(-1);
+					start = Start;
 
 					end = start.AddMonths(1);
 					end = end.AddDays(-1);
@@ -118,6 +108,33 @@ namespace tallenor
 			}
 		}
 
+
+		// the period's first day: with billing day 1 the first of the month named, else the billing day of the month before
+		public DateTime Start
+		{
+			get
+			{
+				int billingDay = AppSettings.BillingDate;
+
+				DateTime start = new DateTime(this.Year, this.Month, billingDay, 0, 0, 0);
+
+				if (billingDay != 1)
+					start = start.AddMonths(-1);
+
+				return start;
+			}
+		}
+
+		// the period that holds the date: from the billing day on, the one named after the next month
+		public static TalleNorPeriod ByDate(DateTime date)
+		{
+			int billingDay = AppSettings.BillingDate;
+
+			if (billingDay != 1 && date.Day >= billingDay)
+				date = date.AddMonths(1); // switch to next month
+
+			return new TalleNorPeriod(date.Year, date.Month);
+		}
 
 		public override string ToString()
 		{

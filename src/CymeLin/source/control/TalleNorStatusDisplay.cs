@@ -22,11 +22,7 @@ namespace tallenor
 		// reads the stored values (the period calculated when there are none), then paints them
 		public override void Refresh()
 		{
-			DateTime now = DateTime.Now;
-			int billingDay = AppSettings.BillingDate;
-			if (billingDay != 1 && now.Day >= billingDay)
-				now = now.AddMonths(1);
-			TalleNorPeriod per = new TalleNorPeriod(now.Year, now.Month);
+			TalleNorPeriod per = TalleNorPeriod.ByDate(DateTime.Now);
 			PeriodRecord pr = DbConn.readPeriod(per, false);
 			string cf = " " + AppSettings.CurrencySymbol;
 
@@ -50,25 +46,32 @@ namespace tallenor
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			Graphics g = e.Graphics;
-			using (Brush brBkg = new SolidBrush(globals.ColorTabSecondRow), brText = new SolidBrush(globals.ColorAllTypo), brBar = new SolidBrush(globals.ColorBarData))
-			using (Pen pLines = new Pen(globals.ColorTabLines))
-			using (Font fontBold = new Font(Font.Name, Font.Size, FontStyle.Bold))
+			Brush brBkg = new SolidBrush(globals.ColorTabSecondRow);
+			Brush brText = new SolidBrush(globals.ColorAllTypo);
+			Brush brBar = new SolidBrush(globals.ColorBarData);
+			Pen pLines = new Pen(globals.ColorTabLines);
+			Font fontBold = new Font(Font.Name, Font.Size, FontStyle.Bold);
+
+			g.Clear(globals.ColorBackground);
+			g.FillRectangle(brBkg, 0, 0, Width, Height);
+			g.DrawImage(globals.StatusCornerUL, 0, 0);
+			g.DrawImage(globals.StatusCornerUR, Width - globals.StatusCornerUR.Width, 0);
+			g.DrawImage(globals.StatusCornerLL, 0, Height - globals.StatusCornerLL.Height);
+			g.DrawImage(globals.StatusCornerLR, Width - globals.StatusCornerLR.Width, Height - globals.StatusCornerLR.Height);
+			string[] lines = Text.Split('\n');
+			g.DrawString(lines[0], fontBold, brText, new RectangleF(4, 2, Width - 8, 14));
+			g.DrawString(lines[lines.Length - 1], Font, brText, new RectangleF(4, 16, Width - 8, 14));
+			if (m_Bar >= 0)
 			{
-				g.Clear(globals.ColorBackground);
-				g.FillRectangle(brBkg, 0, 0, Width, Height);
-				g.DrawImage(globals.StatusCornerUL, 0, 0);
-				g.DrawImage(globals.StatusCornerUR, Width - globals.StatusCornerUR.Width, 0);
-				g.DrawImage(globals.StatusCornerLL, 0, Height - globals.StatusCornerLL.Height);
-				g.DrawImage(globals.StatusCornerLR, Width - globals.StatusCornerLR.Width, Height - globals.StatusCornerLR.Height);
-				string[] lines = Text.Split('\n');
-				g.DrawString(lines[0], fontBold, brText, new RectangleF(4, 2, Width - 8, 14));
-				g.DrawString(lines[lines.Length - 1], Font, brText, new RectangleF(4, 16, Width - 8, 14));
-				if (m_Bar >= 0)
-				{
-					g.FillRectangle(brBar, 4, Height - 8, (Width - 9) * m_Bar, 5);
-					g.DrawRectangle(pLines, 4, Height - 8, Width - 9, 5);
-				}
+				g.FillRectangle(brBar, 4, Height - 8, (Width - 9) * m_Bar, 5);
+				g.DrawRectangle(pLines, 4, Height - 8, Width - 9, 5);
 			}
+
+			fontBold.Dispose();
+			pLines.Dispose();
+			brBar.Dispose();
+			brText.Dispose();
+			brBkg.Dispose();
 		}
 	}
 }

@@ -74,7 +74,9 @@ namespace tallenor
 			return DbConn.UpdateRecordRow<DestinationRecord>(dr, DbHandle, TABLEID);
 		}
 
+		/// <summary>
 		/// clears the IsDefault flag of all destinations (before another one becomes the default)
+		/// </summary>
 		public bool ClearAllDefaultFlags()
 		{
 			foreach (DataRow dr in Rows)

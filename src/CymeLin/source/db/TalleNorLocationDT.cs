@@ -73,7 +73,9 @@ namespace tallenor
 			return DbConn.UpdateRecordRow<LocationRecord>(dr, DbHandle, TABLEID);
 		}
 
+		/// <summary>
 		/// clears the IsHome flag of all locations (before another one becomes home)
+		/// </summary>
 		public bool ClearAllIsHomeFlags()
 		{
 			foreach (DataRow dr in Rows)

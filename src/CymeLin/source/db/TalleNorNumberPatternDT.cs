@@ -74,7 +74,9 @@ namespace tallenor
 			return DbConn.UpdateRecordRow<NumberPatternRecord>(dr, DbHandle, TABLEID);
 		}
 
+		/// <summary>
 		/// adds the row that stands for all other numbers of the default destination (it is not stored)
+		/// </summary>
 		public bool AddDefaultPattern()
 		{
 			DataRow dr = NewRow();
