@@ -139,16 +139,19 @@ namespace tallenor.Tests
         [Fact]
         public void TheCallLogOptionHidesZeroSecondCalls()
         {
+            PhoneLog("CALL {0}-01 08:00:00 OUT 01 60", "CALL {0}-02 08:00:00 MISSED 02 0", "CALL {0}-03 08:00:00 OUT 03 0",
+                     "SMS {0}-04 08:00:00 IN 04 1", "DATA {0}-05 08:00:00 GPRS 10 10 0");
             Ui(delegate
             {
                 FrmTalleNorMain main = Start();
+                main.openFrmCallLog();
+                TalleNorSubForm log = main.ActiveSubForm;
                 Find<CheckBox>(Prefs(main, 3))[0].Checked = true;
                 Menu(main, 0);
                 Assert.True(Registry.CC_2_0_RegGetValue("HideZeroSecondCalls", false));
-                Assert.True(AppSettings.RefreshCallLog);
-                Find<CheckBox>(Prefs(main, 3))[0].Checked = false;   // and off again (the option outlives the test)
-                Menu(main, 0);
-                Assert.False(AppSettings.HideZeroSecondCalls);
+                Menu(main, 0);   // back to the call log
+                Assert.Same(log, main.ActiveSubForm);
+                Assert.Equal("04, 01", CallLogTests.Shown("NUMBER"));
             });
         }
 

@@ -12,7 +12,7 @@ namespace tallenor.Tests
     public class CallLogTests : MainWindow
     {
         // the columns of the rows the call log shows
-        static string Shown(string columns)
+        internal static string Shown(string columns)
         {
             return string.Join(", ", DbConn.CurrentCallLogDT.DefaultView.Cast<DataRowView>().Select(r => string.Join(" ", columns.Split(' ').Select(c => r[c]))));
         }
@@ -113,6 +113,7 @@ namespace tallenor.Tests
                 Assert.Equal(125u, call["DURATION"]);
 
                 downUp[1].doClick();
+                Assert.Equal(AppSettings.CurrencySymbol + " 0.00", Find<AutoSizeLabel>(details)[0].Text);   // the cost stored, while the profile is dirty
                 main.Menu.MenuItems[1].MenuItems[0].PerformClick();
                 Assert.Equal(new[] { "", "0301234567" }, Stored().Select(r => (string)r["NUMBER"]).OrderBy(n => n).ToArray());
             });
@@ -197,7 +198,7 @@ namespace tallenor.Tests
         }
 
         [Fact]
-        public void TheTypeDirectionAndZeroSecondFiltersAndTheColumnSort()
+        public void TheTypeAndDirectionFiltersAndTheColumnSort()
         {
             PhoneLog("CALL {0}-01 08:00:00 OUT 01 60", "CALL {0}-02 08:00:00 IN 02 30", "CALL {0}-03 08:00:00 MISSED 03 0",
                      "CALL {0}-04 08:00:00 OUT 04 0", "SMS {0}-05 08:00:00 IN 05 1", "DATA {0}-06 08:00:00 GPRS 10 10 0");
@@ -214,12 +215,8 @@ namespace tallenor.Tests
                 Assert.Equal("03", Shown("NUMBER"));
                 box[2].SelectedIndex = 2;   // outgoing
                 Assert.Equal("04, 01", Shown("NUMBER"));
-
-                AppSettings.HideZeroSecondCalls = true;
-                box[2].SelectedIndex = 0;
-                Assert.Equal("02, 01", Shown("NUMBER"));
                 Find<TalleNorDataGrid>(log)[0].setSortOrder(3, 2);   // duration, descending
-                Assert.Equal("01, 02", Shown("NUMBER"));
+                Assert.Equal("01, 04", Shown("NUMBER"));
             });
         }
     }

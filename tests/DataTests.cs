@@ -32,12 +32,6 @@ namespace tallenor.Tests
             return (uint)id;
         }
 
-        static T Read<T>(T dt) where T : TalleNorDataTable
-        {
-            dt.ReadDatabaseTable();
-            return dt;
-        }
-
         static string[] Column(DataTable dt, string column)
         {
             return dt.Rows.Cast<DataRow>().Select(r => r[column].ToString()).OrderBy(s => s).ToArray();

@@ -23,7 +23,15 @@ namespace tallenor.Tests
             BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
             typeof(AppSettings).GetField("m_CurrentProfileID", hidden).SetValue(null, -1L);
             typeof(AppSettings).GetField("m_CurrentDeviceOK", hidden).SetValue(null, false);
+            typeof(AppSettings).GetField("m_HideZeroSecondCalls", hidden).SetValue(null, false);
             AppSettings.CurrentLocationID = 0;
+        }
+
+        // the table filled from the database
+        protected static T Read<T>(T dt) where T : TalleNorDataTable
+        {
+            dt.ReadDatabaseTable();
+            return dt;
         }
     }
 }

@@ -24,11 +24,6 @@ namespace tallenor.Tests
             return id;
         }
 
-        static T Read<T>(T dt) where T : TalleNorDataTable
-        {
-            return SetupTests.Read(dt);
-        }
-
         [Fact]
         public void MoneyAndIncrementsAreStoredInUnitsOfTheDecimalsAndTimesInSeconds()
         {

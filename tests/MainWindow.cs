@@ -17,10 +17,10 @@ namespace tallenor.Tests
     // PhoneLog adds to the phone's log (device.txt); the test's end gives the phone its log back.
     public abstract class MainWindow : FreshDatabase, IDisposable
     {
-        static readonly string Device = Path.Combine(AppSettings.FileLocation, "device.txt");
+        protected static readonly string Device = Path.Combine(AppSettings.FileLocation, "device.txt");
         readonly string m_Device = File.ReadAllText(Device);
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             File.WriteAllText(Device, m_Device);
         }

@@ -67,12 +67,6 @@ namespace tallenor.Tests
             Field<TalleNorTextBox>(main, box).Text = text;
         }
 
-        static T Read<T>(T dt) where T : TalleNorDataTable
-        {
-            dt.ReadDatabaseTable();
-            return dt;
-        }
-
         static DataView Destinations()
         {
             return Read(new TalleNorDestinationDT(AppSettings.CurrentProfileID, AppSettings.CurrentLocationID, LogDirectionType.directionOut)).DefaultView;

@@ -14,15 +14,13 @@ namespace tallenor.Tests
 {
     // Setup: the rate-plan download (tariff server stand-in) and its import, the profile and location wizards,
     // update, and the device events new SIM and new network.
-    public class SetupTests : MainWindow, IDisposable
+    public class SetupTests : MainWindow
     {
-        static readonly string Device = Path.Combine(AppSettings.FileLocation, "device.txt");
-        readonly string m_Device = File.ReadAllText(Device);
         Process m_Server;
 
-        public void Dispose()
+        public override void Dispose()
         {
-            File.WriteAllText(Device, m_Device);
+            base.Dispose();
             if (m_Server != null)
                 m_Server.Kill();
         }
@@ -106,12 +104,6 @@ namespace tallenor.Tests
                 if (i == 8)
                     Registry.CC_2_0_RegSetValue("AcdCommand", bit);
             }
-        }
-
-        internal static T Read<T>(T dt) where T : TalleNorDataTable
-        {
-            dt.ReadDatabaseTable();
-            return dt;
         }
 
         static DataRow[] Profiles()

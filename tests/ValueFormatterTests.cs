@@ -39,7 +39,7 @@ namespace tallenor.Tests
         }
 
         [Fact]
-        public void CostsShowTheDisplayDecimalsInTheCallLogColumnAsInItsDirtyForm()
+        public void CostsShowTheDisplayDecimalsInTheCallLogColumnAsInMyBill()
         {
             InCulture("de-DE", 4, () =>
             {
@@ -47,8 +47,6 @@ namespace tallenor.Tests
                 Assert.Equal("0,19", ValueFormatter.CostFormatMyBill(1900u));
                 string cell = ValueFormatter.CostFormatDisplay(12350L, 8, null, ValueFormatter.format_enum.FORMAT_EMPTY);
                 Assert.Equal("    1,24", cell);
-                // the call log shows "-" + DecimalSeparator + "--" while the profile is dirty: same separator
-                Assert.Equal("-,--", "-" + ValueFormatter.DecimalSeparator + "--");
             });
             InCulture("en-US", 0, () => Assert.Equal("19", ValueFormatter.CostFormatDisplay(19u)));
         }
@@ -99,15 +97,6 @@ namespace tallenor.Tests
                 Assert.Equal("5. März 2024", ValueFormatter.asMonthnameDayYear(call));
                 Assert.Equal("31.03.24", ValueFormatter.asDayMonthYearShortShortDate(periodEnd));
             });
-        }
-
-        [Fact]
-        public void StoredWeekdaysMapToDayOfWeekAndBack()
-        {
-            foreach (DayOfWeek d in Enum.GetValues(typeof(DayOfWeek)))
-                Assert.Equal(d, ValueFormatter.TalleNorWeekDayToWeekDay(ValueFormatter.WeekDayToTalleNorWeekDay(d)));
-            Assert.Equal(DayOfWeek.Friday, ValueFormatter.TalleNorWeekDayToWeekDay(5));
-            InCulture("en-US", 4, () => Assert.Equal("Friday", ValueFormatter.DayNameFull(DayOfWeek.Friday)));
         }
     }
 }

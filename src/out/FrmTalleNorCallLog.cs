@@ -149,7 +149,7 @@ namespace tallenor
 						case 4:
                             s = AppSettings.CurrencySymbol;
 							DrawStringLeftAlign(g, s, ft, br, w, x, y);
-							if (!AppSettings.CurrentProfileDirtyFlag && ((bool)drv["ISCALCULATED"]))
+							if (AppSettings.CurrentProfileDirtyFlag || ((bool)drv["ISCALCULATED"]))
 							{
 								long cost    = (uint)drv["COST"];
                                 s = ValueFormatter.CostFormatDisplay(cost,8,null,ValueFormatter.format_enum.FORMAT_EMPTY);

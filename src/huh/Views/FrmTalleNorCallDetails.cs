@@ -303,7 +303,7 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
   
   }
   private void FillCostValue(DataRowView drv) {
-    if (AppSettings.CurrentProfileDirtyFlag == false && (bool)drv["ISCALCULATED"] == true) {
+    if (AppSettings.CurrentProfileDirtyFlag == true || (bool)drv["ISCALCULATED"] == true) {
       // the current entry is calculated
       UInt32 iC = (UInt32)drv["COST"];
       lblCostValue.Text = AppSettings.CurrencySymbol + " " + ValueFormatter.CostFormatDisplay(iC);
