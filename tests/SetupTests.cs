@@ -206,12 +206,15 @@ namespace tallenor.Tests
                 Choose(main, null, "Spain");
                 Assert.Equal("Spain", AppSettings.CurrentLocatioName);
                 Assert.False(AppSettings.CurrentLocationIsHome);
+                main.Menu.MenuItems[0].PerformClick();
                 DbConn.readCurrentOutgoingDestDT();
                 Assert.Equal(5, DbConn.CurrentOutgoingDestDT.RowCount);
 
                 Setup(main, 1);
                 Choose(main, home, null);
                 Assert.True(AppSettings.CurrentLocationIsHome);
+                main.Menu.MenuItems[0].PerformClick();
+                Assert.StartsWith("Default Profile - " + home + "\n", Find<TalleNorStatusDisplay>(main)[0].Text);
             });
         }
 
