@@ -75,6 +75,9 @@ namespace tallenor
 		{
             // define settings
             AppSettings.MainForm = this;
+            AppSettings.AcdCountDown = AppSettings.AcdCountDown;
+            AppSettings.AcdCountDownSeconds = AppSettings.AcdCountDownSeconds;
+            AppSettings.AcdLastCallInfo = AppSettings.AcdLastCallInfo;
             AppSettings.AcdAppearance = 1;
             AppSettings.StoreAcdSettings();
 

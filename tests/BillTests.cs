@@ -127,6 +127,13 @@ namespace tallenor.Tests
                 Assert.Equal(9, Registry.CC_2_0_RegGetValue("AcdCountDownSeconds", 0));
                 Assert.Equal(1, Registry.CC_2_0_RegGetValue("AcdLastCallInfo", 0));
 
+                // a new start keeps them
+                Restart();
+                main = Start();
+                Assert.False(Registry.CC_2_0_RegGetValue("AcdCountDown", true));
+                Assert.Equal(9, Registry.CC_2_0_RegGetValue("AcdCountDownSeconds", 0));
+                Assert.Equal(1, Registry.CC_2_0_RegGetValue("AcdLastCallInfo", 0));
+
                 // off, then Cancel: nothing changes
                 form = Assert.IsType<FrmTalleNorAfterCallDisplay>(Prefs(main, 0));
                 Find<CheckBox>(form)[0].CheckState = CheckState.Unchecked;   // as a tap does (Mono: not Checked)

@@ -62,6 +62,11 @@ namespace tallenor.Tests
                 tabs[0].doMouseDown(); tabs[0].doClick(); tabs[0].doMouseUp();
                 Assert.True(tabs[0].BtnState && !tabs[1].BtnState);
                 Assert.Equal("All", period.Items[0].ToString());
+
+                // a modal dialog disables and enables the tabs: the current page's tab stays marked
+                Find<TalleNorTabControl>(log)[0].Enabled = false;
+                Find<TalleNorTabControl>(log)[0].Enabled = true;
+                Assert.True(tabs[0].BtnState && !tabs[1].BtnState);
             });
         }
 

@@ -24,6 +24,9 @@ namespace tallenor.Tests
             typeof(AppSettings).GetField("m_CurrentProfileID", hidden).SetValue(null, -1L);
             typeof(AppSettings).GetField("m_CurrentDeviceOK", hidden).SetValue(null, false);
             typeof(AppSettings).GetField("m_HideZeroSecondCalls", hidden).SetValue(null, false);
+            typeof(AppSettings).GetField("m_AcdCountDown", hidden).SetValue(null, true);
+            typeof(AppSettings).GetField("m_AcdCountDownSeconds", hidden).SetValue(null, 5);
+            typeof(AppSettings).GetField("m_AcdLastCallInfo", hidden).SetValue(null, 0);
             AppSettings.CurrentLocationID = 0;
         }
 

@@ -41,6 +41,9 @@ namespace tallenor
             btnTab2.ToogleAndHold = true;
             btnTab1.Click += new EventHandler(btnTab1_Click);
             btnTab2.Click += new EventHandler(btnTab2_Click);
+            // a modal dialog disables the buttons, which clears their pressed state
+            btnTab1.EnabledChanged += new EventHandler(btnTab_EnabledChanged);
+            btnTab2.EnabledChanged += new EventHandler(btnTab_EnabledChanged);
             BackColor = globals.ColorBackground;
         }
 
@@ -108,14 +111,26 @@ namespace tallenor
             showPage(2);
         }
 
+        private void btnTab_EnabledChanged(object sender, EventArgs e)
+        {
+            markCurrentTab();
+        }
+
+        /// <summary>
+        /// the tab of the current page is shown pressed
+        /// </summary>
+        private void markCurrentTab()
+        {
+            btnTab1.BtnState = (m_CurrentPage == 1);
+            btnTab2.BtnState = (m_CurrentPage == 2);
+        }
+
         private void doResize()
         {
             int half = Width / 2;
             btnTab1.Bounds = new Rectangle(0, 0, half, TabHeight);
             btnTab2.Bounds = new Rectangle(half, 0, Width - half, TabHeight);
-            // the tab of the current page is shown pressed
-            btnTab1.BtnState = (m_CurrentPage == 1);
-            btnTab2.BtnState = (m_CurrentPage == 2);
+            markCurrentTab();
             Rectangle page = new Rectangle(0, TabHeight, Width, Math.Max(0, Height - TabHeight));
             if (m_TabPage1Content != null)
             {
