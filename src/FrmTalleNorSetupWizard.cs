@@ -156,6 +156,7 @@ namespace tallenor
 		{
 			RegistryState acd = new RegistryState("HKEY_CURRENT_USER\\Software\\Ralvato\\CymeLin", "AcdCommand", true);
 			acd.CurrentValue = (int)acd.CurrentValue & ~bit;
+			acd.Dispose();
 		}
 
 		private void StoreProfile()

@@ -410,7 +410,7 @@ namespace tallenor
 					MessageBoxButtons.OKCancel,
 					MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1))
 				{
-					Delete = true;
+					Delete = (CurrentDataRow != null) && (bool)CurrentDataRow["NEWRECORD"];
 					ret = true;
 				}
 			}

@@ -288,6 +288,7 @@ namespace tallenor
 						int i = (int)myState.CurrentValue;
 						myState.CurrentValue = i | 1;	//neuen Profiltest starten
 						System.Threading.Thread.Sleep(0);
+						myState.Dispose();
 					}
 				}
 			}
@@ -366,7 +367,8 @@ namespace tallenor
 					{
 						if (CurrentDataTable.DeleteCurrentRow())
 						{
-							AppSettings.CurrentProfileID = 0;
+							if (AppSettings.CurrentProfileID == profileID)
+								AppSettings.CurrentProfileID = 0;
 							CurrentDataTable.CurrentID = AppSettings.CurrentProfileID;
 						}
 					}

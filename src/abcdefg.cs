@@ -19,8 +19,9 @@ namespace tallenor
                     AppSettings.InitFirstStart();
                     Application.Run(new FrmTalleNorMain());
                 }
-                catch
+                catch (Exception e)
                 {
+                    MessageBox.Show(e.Message);
                 }
             }
         }
@@ -544,6 +545,11 @@ namespace tallenor
 
         protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				AcdCommand.Dispose();
+				ScMode.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 

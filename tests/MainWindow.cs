@@ -2,13 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.WindowsMobile.Status;
 
 namespace tallenor.Tests
 {
@@ -55,16 +53,11 @@ namespace tallenor.Tests
         static FrmTalleNorMain s_Window;
 
         // the start of FrmTalleNorMain.Main after the installation check (a first start: the registry is fresh);
-        // the window of the test before ends, its registry watchers stopped as with the program's process
+        // the window of the test before ends, its registry watchers stopped with it
         protected static FrmTalleNorMain Start()
         {
             if (s_Window != null)
-            {
-                foreach (FieldInfo field in typeof(FrmTalleNorMain).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
-                    if (field.FieldType == typeof(RegistryState))
-                        ((RegistryState)field.GetValue(s_Window)).Dispose();
                 s_Window.Dispose();
-            }
             AppSettings.InitFirstStart();
             s_Window = new FrmTalleNorMain();
             s_Window.Refresh();

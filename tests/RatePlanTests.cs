@@ -225,6 +225,9 @@ namespace tallenor.Tests
                         Menu(main, 0);
                     }
                 }
+                Tap(main, "MNC", (ushort)1);    // Cancel leaves a stored network as it was
+                Enter(main, "tboManualMNC", "2");
+                Answer("Cancel", delegate { Menu(main, 0); });
                 Assert.Equal(new[] { "262 1", "262 2" }, Rows(main).Cast<DataRowView>().Select(r => r["MCC"] + " " + r["MNC"]));
             });
             Restart();

@@ -240,6 +240,10 @@ namespace tallenor.Tests
                 FrmTalleNorMain main = Start();
                 uint first = AppSettings.CurrentProfileID;
                 DeviceEvent(main, "IMSI=262020000000001", 1);
+                Choose(main, "", null);     // no profile chosen: the SIM stays without one
+                Assert.Null(main.ActiveSubForm);
+                Assert.Equal(0u, AppSettings.ProfileIDwithIMSI("262020000000001"));
+                DeviceEvent(main, "IMSI=262020000000001", 1);
                 Assert.IsType<FrmTalleNorNewSimcardDetected>(main.ActiveSubForm);
                 Choose(main, "Default Profile", null);
                 Assert.Equal(first, AppSettings.ProfileIDwithIMSI("262020000000001"));
@@ -265,6 +269,9 @@ namespace tallenor.Tests
                 FrmTalleNorMain main = Start();
                 uint active = AppSettings.ActiveProfileID;
                 uint home = AppSettings.CurrentLocationID;
+                DeviceEvent(main, "NETWORK=208 01", 2);
+                Choose(main, "", null);     // no location chosen: the network stays without one
+                Assert.Null(main.ActiveSubForm);
                 DeviceEvent(main, "NETWORK=208 01", 2);
                 Assert.IsType<FrmTalleNorNewNetworkDetected>(main.ActiveSubForm);
                 Choose(main, AppSettings.CurrentLocatioName, null);

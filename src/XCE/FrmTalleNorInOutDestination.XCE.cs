@@ -273,6 +273,7 @@ namespace tallenor
 				}
 				else
 				{
+					this.tboWeekend.Enabled = false;
 					this.tboWeekend.Text = this.tboOffpeak.Text;
 				}
 

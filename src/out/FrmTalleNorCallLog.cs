@@ -775,6 +775,8 @@ namespace tallenor
 
 		private void menuItemExport_Click(object sender, System.EventArgs e)
 		{
+			if (saveCSV != null)
+				saveCSV.Dispose();
 			saveCSV = new System.Windows.Forms.SaveFileDialog();
 			saveCSV.FileName = ValueFormatter.asYearMonthDay(DateTime.Now)+"_CallLogExport_"+AppSettings.CurrentProfileID;
 			saveCSV.Filter = "CSV-File (*.csv)|*.csv|All Files (*.*)|*.*";

@@ -143,6 +143,8 @@ namespace tallenor
 					tboCurrencyOther.Text = currency;
 					break;
 				}
+				lblMonthlyFeeCurrency.Text = currency;
+				lblMinimumTurnoverCurrency.Text = currency;
 			}
 			vbp = false;
 		}

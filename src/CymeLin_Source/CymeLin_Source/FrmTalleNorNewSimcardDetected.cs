@@ -196,7 +196,7 @@ namespace tallenor
             Application.DoEvents();
                   
             TalleNorProfileLI PLI = (TalleNorProfileLI)cbobxExisting.SelectedItem;
-            uint PID = PLI.ProfileID;
+            uint PID = (PLI != null) ? PLI.ProfileID : 0;
             if (PID > 0)
                {
                DbConn.CurrentProfilesDT = null;		// Flush alles im Speicher

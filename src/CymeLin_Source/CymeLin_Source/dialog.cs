@@ -19,6 +19,7 @@ namespace tallenor
             DialogForm dialog = new DialogForm();
             dialog.Size = new Size(160,120);
             ret = dialog.ShowDialog();
+            dialog.Dispose();
             }
          else
             {

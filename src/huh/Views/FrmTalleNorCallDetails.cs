@@ -899,7 +899,7 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
 			        }
 			      }
 		      }
-		    setCbobxDestination((UInt32)drv["FK_BILLINGBASEID"]);			
+		    if (drv != null) setCbobxDestination((UInt32)drv["FK_BILLINGBASEID"]);			
         }
       // set focus somehow...
       base.Focus();

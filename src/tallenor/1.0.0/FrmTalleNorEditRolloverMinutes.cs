@@ -200,7 +200,7 @@ namespace tallenor
 					// store values to clone row
 					newRow["NEWRECORD"]=false;
 					uint rolloverInMin = ValueFormatter.ParseStringToUint(this.tboRollover.Text);
-					newRow["VALUE"]=rolloverInMin*60;
+					newRow["VALUE"]=(rolloverInMin==(uint)dRow["VALUE"]/60) ? (uint)dRow["VALUE"] : rolloverInMin*60;
 					newRow["MANUALENTERED"]=this.chkbxFixed.Checked;
 
 					// update row in table, if fail error will be shown

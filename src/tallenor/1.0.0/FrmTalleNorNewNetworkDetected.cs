@@ -186,7 +186,7 @@ namespace tallenor
 				Cursor.Current = Cursors.WaitCursor;
                 Application.DoEvents();
 				TalleNorLocationLI l = (TalleNorLocationLI)this.cbobxExisting.SelectedItem;
-				uint loc = l.LocationID;
+				uint loc = (l != null) ? l.LocationID : 0;
 				if(loc>0 && DbConn.AddDefMccMncToLocation(AppSettings.ActiveProfileID, loc)) AppSettings.ActiveProfileDirtyFlag=true;
 				RegistryState nRegKey = new RegistryState("HKEY_CURRENT_USER\\Software\\Ralvato\\CymeLin", "AcdCommand", true);
 				int rCom = (int)nRegKey.CurrentValue;
@@ -195,6 +195,7 @@ namespace tallenor
 					nRegKey.CurrentValue=rCom & (~2);
                     Thread.Sleep(0);
 				}
+				nRegKey.Dispose();
 				AppSettings.MainForm.inEventNewNetwork = false;	// allow new events (never mind where)
 				Cursor.Current = Cursors.Default;
                 Application.DoEvents();

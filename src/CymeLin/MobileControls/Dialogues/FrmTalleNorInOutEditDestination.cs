@@ -373,14 +373,15 @@ namespace tallenor
         private  void readNumberPattern()
         {
             DataRowView dr = CurrentDataRow;
+            uint destinationID = (dr != null) ? (uint)dr["ID"] : 0;
 
             if (Direction == LogDirectionType.directionIn)
             {
-                DbConn.readCurrentIncomingNumberPatternDT((uint)dr["ID"], Direction);
+                DbConn.readCurrentIncomingNumberPatternDT(destinationID, Direction);
             }
             else
             {
-                DbConn.readCurrentOutgoingNumberPatternDT((uint)dr["ID"], Direction);
+                DbConn.readCurrentOutgoingNumberPatternDT(destinationID, Direction);
             }
 
             if ((dr != null) && ((bool)dr["ISDEFAULT"]) == true)
