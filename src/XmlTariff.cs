@@ -422,6 +422,7 @@ namespace tallenor
 		private string RequestURL (string url)
 		{
 			StringBuilder sb = new StringBuilder();
+			HttpWebResponse response = null;
 
 			try
 			{
@@ -429,7 +430,7 @@ namespace tallenor
                 request.Timeout = m_Timeout;
 				request.UserAgent = "Mozilla/4.0 (compatible; MSIE 4.01; Windows CE)\n";
 
-				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+				response = (HttpWebResponse)request.GetResponse();
 				Stream resStream = response.GetResponseStream();
 				StreamReader sr = null;
                 
@@ -464,6 +465,7 @@ namespace tallenor
 			}
 			catch
 			{
+				if (response != null) response.Close();
 				IncrementTimeout();
 				sb = new StringBuilder();
 			}

@@ -6,6 +6,7 @@
  * - Window and GDI calls: there is no renderer behind them here; they are plain no-ops that succeed.
  * - CreateProcess / ShellExecuteEx: start the named program when it stands beside CymeLin.exe, else fail;
  *   ShellExecuteEx opens a web address with the browser stand-in IEXPLORE.EXE.
+ *   They return no handles: CloseHandle has nothing to close.
  * - SHGetSpecialFolderPath: the folder that holds the program's folder.
  * Strings of the program's string parameters arrive as UTF-8 (Mono), those inside ShellExecuteEx's record as UTF-16.
  */
@@ -267,6 +268,8 @@ BOOL CreateProcess(const char *image, const char *cmdLine, void *psaProcess, voi
 {
 	return start(image, cmdLine);
 }
+
+BOOL CloseHandle(void *handle) { return 1; }
 
 typedef struct {
 	uint32_t cbSize, fMask;

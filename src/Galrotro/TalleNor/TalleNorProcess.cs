@@ -41,6 +41,9 @@ namespace tallenor
 			ProcessInfo pi
 		);
 
+		[DllImport("coredll.dll", EntryPoint="CloseHandle", SetLastError=true)]
+		private static extern Boolean CloseHandle(IntPtr hObject);
+
 		#endregion
 
 		#region ShellExecute
@@ -83,7 +86,8 @@ namespace tallenor
 			Boolean blRet = false;	
             if ( (pszFileName != null) && (pszFileName != "") )
             {
-                pszFileName = "\"" + pszFileName + "\"";
+                if (UseShellExecute == true)
+                    pszFileName = "\"" + pszFileName + "\"";
 
 				if (pszCmdLine == null)
 					pszCmdLine = "";
@@ -108,6 +112,7 @@ namespace tallenor
 					exInfo.lpVerb = gch_lpVerb.AddrOfPinnedObject();
 
 					blRet = ShellExecuteEx(exInfo);
+					if (exInfo.hProcess != IntPtr.Zero) CloseHandle(exInfo.hProcess);
 
 					if (gch_lpFile.IsAllocated) gch_lpFile.Free();
 					if (gch_lpParameters.IsAllocated) gch_lpParameters.Free();
@@ -131,6 +136,8 @@ namespace tallenor
 						IntPtr.Zero,
 						pInfo
 					);
+					if (pInfo.hProcess != IntPtr.Zero) CloseHandle(pInfo.hProcess);
+					if (pInfo.hThread != IntPtr.Zero) CloseHandle(pInfo.hThread);
 				}
             }
 

@@ -180,9 +180,9 @@ namespace tallenor
 							if(result)
 							{
 								int dbret = DbConn.tallenor_deleteRecord(dbCon, TABLEID, ID);
-								if(dbret == DbConn.ERROR_SUCCESS)
+								if(dbret != DbConn.ERROR_SUCCESS)
 								{
-									result = true;
+									result = false;
 								}
 							}
 							else
