@@ -59,6 +59,8 @@ namespace tallenor
 			Graphics g=tempControl.CreateGraphics();
 
 			SizeF sizeF=g.MeasureString(this.Text, this.Font);
+			g.Dispose();
+			tempControl.Dispose();
 			width=(int)sizeF.Width+22+2;
 			height=(int)sizeF.Height+3;
 

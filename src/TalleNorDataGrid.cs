@@ -66,6 +66,7 @@ namespace tallenor
 		public TalleNorDataGrid()
 		{
 			createColors();
+			createControls();
 		}
 
 		// constructor with column count
@@ -84,6 +85,8 @@ namespace tallenor
 		{
 			// Destroy Brushes
 			deleteColors();
+			if (OffGraphics!=null) OffGraphics.Dispose();
+			if (OffBmp!=null) OffBmp.Dispose();
 			// and call base
 			base.Dispose (disposing);
 		}
@@ -133,6 +136,8 @@ namespace tallenor
 			}
 			set
 			{
+				if (m_CurrentDataTable != null)
+					m_CurrentDataTable.ContentChanged -=new EventHandler(this.CurrentDataTable_ContentChanged);
 				m_CurrentDataTable = value;
 				// recalc everything
 				m_firstRowLast = -1;
@@ -379,6 +384,16 @@ namespace tallenor
 		// create all associated controls
 		private void createControls()
 		{
+			// the controls of a former column count go, the new ones are laid out at the next paint as at the start
+			if (VScrollbar!=null)
+			{
+				VScrollbar.Dispose();
+				foreach (Control c in lblHeadCol) c.Dispose();
+				foreach (Control c in colDivider) c.Dispose();
+				normalResize=false;
+				lastWidth=0;
+				m_firstRowLast=-1;
+			}
 			// scrollbar
 			VScrollbar=new VScrollBar();
 			VScrollbar.Parent=this;
@@ -506,9 +521,10 @@ namespace tallenor
 		// from another grid
 		private void SetVScrollbar()
 		{
-			// if rowcount <= visible rows disable VScrollbar, else enable
+			// if rowcount <= visible rows show the first row and disable VScrollbar, else enable
 			if (RowCount <= VisRows)
 			{
+				VScrollbar.Value=VScrollbar.Minimum;
 				VScrollbar.Enabled=false;
 			}
 			else
@@ -575,6 +591,7 @@ namespace tallenor
 			{
 				doResize();
 			}
+			base.OnResize(e);
 		}
 
 		#endregion
@@ -805,6 +822,8 @@ namespace tallenor
 		{
 			if (OffBmp==null || OffBmp.Width!=Width || OffBmp.Height!=Height)
 			{
+				if (OffGraphics!=null) OffGraphics.Dispose();
+				if (OffBmp!=null) OffBmp.Dispose();
 				OffBmp=new Bitmap(Width,Height);
 				OffGraphics=Graphics.FromImage(OffBmp);
 				m_firstRowLast = -1;

@@ -24,7 +24,8 @@ namespace tallenor
 
 		private void createColors()
 		{
-			// create gdi objects
+			// create gdi objects (freeing the ones before)
+			deleteColors();
 			m_brBackground=new SolidBrush(BackColor);
 		}
 

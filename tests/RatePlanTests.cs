@@ -205,6 +205,32 @@ namespace tallenor.Tests
         }
 
         [Fact]
+        public void TheLocationsScrolledDownShowTheFirstAgainWhenADeleteLetsAllFit()
+        {
+            Ui(delegate
+            {
+                FrmTalleNorMain main = RatePlan(1);
+                TalleNorDataGrid grid = Find<TalleNorDataGrid>(main.ActiveSubForm)[0];
+                VScrollBar bar = Find<VScrollBar>(grid).Single();
+                for (int i = 0; !bar.Enabled; i++)
+                {
+                    Menu(main, 1, 0);
+                    Enter(main, "tboLocation", "L" + i);
+                    Menu(main, 0);
+                }
+                while (grid.SelectedRow < grid.RowCount - 1)
+                    grid.send_OnKeyDown(new KeyEventArgs(Keys.Down));
+                grid.send_OnKeyDown(new KeyEventArgs(Keys.Enter));
+                Menu(main, 1, 1);
+                Assert.Equal(0, bar.Value);
+
+                // a grid made without a column count takes a table too
+                using (TalleNorDataGrid plain = new TalleNorDataGrid())
+                    plain.CurrentDataTable = Read(new TalleNorLocationDT(AppSettings.CurrentProfileID));
+            });
+        }
+
+        [Fact]
         public void ANetworkOfTheProfileIsNotAddedTwiceOkEditsItAgainCancelDiscardsIt()
         {
             Ui(delegate

@@ -54,7 +54,7 @@ namespace tallenor
             deleteColors();
 
             // release display context
-            globals.ReleaseHDC(hdc);
+            globals.ReleaseHDC(hwnd, hdc);
 
             // call parent
             base.Dispose(disposing);

@@ -87,6 +87,7 @@ namespace tallenor
             int yy = (int)((this.Height - sizF.Height) / 2);
 
             graphics.DrawString(this.Text, this.Font, m_brText, xx, yy);
+            graphics.Dispose();
         }
     }
 }

@@ -92,6 +92,8 @@ namespace tallenor
 		protected override void Dispose(bool disposing) 
 		{
 			deleteColors();
+			if(OffGraphics != null) OffGraphics.Dispose();
+			if(OffBmp != null) OffBmp.Dispose();
 			
 			base.Dispose(disposing);
 		}
@@ -206,6 +208,8 @@ namespace tallenor
 				(OffBmp.Width != Width) ||
 				(OffBmp.Height != Height)) 
 			{
+				if(OffGraphics != null) OffGraphics.Dispose();
+				if(OffBmp != null) OffBmp.Dispose();
 				OffBmp = new Bitmap(Width, Height);
 				OffGraphics = Graphics.FromImage(OffBmp);
 			}

@@ -48,9 +48,9 @@ namespace tallenor
             return GetDC(hWnd);
         }
 
-        public static void ReleaseHDC(IntPtr hDC)
+        public static void ReleaseHDC(IntPtr hWnd, IntPtr hDC)
         {
-            ReleaseDC(hDC);
+            ReleaseDC(hWnd, hDC);
         }
 
         public static bool DrawRoundRect(Graphics g, IntPtr hdc, Color colorPen, Color colorBrush, int nLeft, int nTop, int nWidth, int nHeight, int nRadius)
@@ -97,6 +97,13 @@ namespace tallenor
             {
                 // set system vars
                 int tempTitleHeight = 0;
+
+                // free the one of the former size
+                if (subformOffBmp != null)
+                {
+                    subformOffGraphics.Dispose();
+                    subformOffBmp.Dispose();
+                }
 
                 if (isDialogStyle == true)
                 {

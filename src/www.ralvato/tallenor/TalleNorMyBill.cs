@@ -141,6 +141,8 @@ namespace tallenor
 		protected override void Dispose(bool disposing)
 		{
 			deleteColors();
+			if (OffGraphics != null) OffGraphics.Dispose();
+			if (OffBmp != null) OffBmp.Dispose();
 
 			base.Dispose(disposing);
 		}
@@ -305,6 +307,8 @@ namespace tallenor
 
 
 			e.Graphics.DrawImage(OffBmp, 0, 0);
+			fontBold.Dispose();
+			fontN.Dispose();
 
 		}
 
@@ -313,6 +317,8 @@ namespace tallenor
 		{
 			if (this.OffBmp == null || this.OffBmp.Width != this.Width || this.OffBmp.Height != this.Height)
 			{
+				if (this.OffGraphics != null) this.OffGraphics.Dispose();
+				if (this.OffBmp != null) this.OffBmp.Dispose();
 				this.OffBmp = new Bitmap(this.Width, this.Height);
 				this.OffGraphics = Graphics.FromImage(OffBmp);
 			}

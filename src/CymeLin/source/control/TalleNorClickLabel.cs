@@ -92,6 +92,7 @@ namespace tallenor
 			}
 			Graphics _g = CreateGraphics();
 			SizeF szLabel = _g.MeasureString(this.Text, this.Font);
+			_g.Dispose();
 			int width = (int) szLabel.Width + imgWidth;
 			if(base.Width != width)
 			{

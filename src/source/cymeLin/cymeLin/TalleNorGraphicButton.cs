@@ -196,7 +196,9 @@ namespace tallenor
 		protected override void OnPaint(PaintEventArgs e)
 		{
 
-			if (this.Focused)
+			if (!this.Enabled && ImageDisabled != null)
+				e.Graphics.DrawImage(m_ImageDisabled, 0, 0);
+			else if (this.Focused)
 			{
 				if (ImageDown != null)
 					e.Graphics.DrawImage(m_ImageDown, 0, 0);
