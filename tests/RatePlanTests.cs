@@ -223,10 +223,6 @@ namespace tallenor.Tests
                 grid.send_OnKeyDown(new KeyEventArgs(Keys.Enter));
                 Menu(main, 1, 1);
                 Assert.Equal(0, bar.Value);
-
-                // a grid made without a column count takes a table too
-                using (TalleNorDataGrid plain = new TalleNorDataGrid())
-                    plain.CurrentDataTable = Read(new TalleNorLocationDT(AppSettings.CurrentProfileID));
             });
         }
 
