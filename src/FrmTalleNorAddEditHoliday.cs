@@ -244,9 +244,7 @@ namespace tallenor
          TalleNorHolidayDT cds = this.CurrentDataTable;
          if (cds != null)
             {
-            bool newFlag;
-            newFlag = cds.DeleteCurrentRow();
-            if (newFlag)
+            if (cds.DeleteCurrentRow())
                AppSettings.CurrentProfileDirtyFlag = true;
             }
          this.CloseMe();

@@ -28,7 +28,7 @@ namespace tallenor
 		private AutoSizeRadioButton rdoManual;				// wählt manuelle Werte
 		private TalleNorTextBox		tboManual;
 
-		private System.Windows.Forms.Panel	pnlNetwork;			// Auswahlfeld für manuell/tatsächlich
+		private System.Windows.Forms.Panel	pnlIMSI;			// Auswahlfeld für manuell/tatsächlich
 
 		private System.Windows.Forms.MenuItem menuItemDone;				// Fertig
 		private System.Windows.Forms.MenuItem menuItemMenu;				// Menü
@@ -124,7 +124,7 @@ namespace tallenor
 		{
 			this.tboProfile = new TalleNorTextBox();
 			this.lblProfile = new AutoSizeLabel();
-			this.pnlNetwork = new System.Windows.Forms.Panel();
+			this.pnlIMSI = new System.Windows.Forms.Panel();
 			this.lblActualInSlot = new AutoSizeLabel();
 			this.tboManual = new TalleNorTextBox();
 			this.rdoActualInSlot = new AutoSizeRadioButton();
@@ -137,13 +137,13 @@ namespace tallenor
 			this.lblProfile.Location = new System.Drawing.Point(3, 6);
 			this.lblProfile.Size = new System.Drawing.Size(106, 18);
 			this.lblProfile.Text = ResourcesUI.GetResourceString("FrmAddEditProfile.lblProfile") + ":";
-			// pnlNetwork
-			this.pnlNetwork.Controls.Add(this.tboManual);
-			this.pnlNetwork.Controls.Add(this.lblActualInSlot);
-			this.pnlNetwork.Controls.Add(this.rdoManual);
-			this.pnlNetwork.Controls.Add(this.rdoActualInSlot);
-			this.pnlNetwork.Location = new System.Drawing.Point(0, 52);
-			this.pnlNetwork.Size = new System.Drawing.Size(223, 54);
+			// pnlIMSI
+			this.pnlIMSI.Controls.Add(this.tboManual);
+			this.pnlIMSI.Controls.Add(this.lblActualInSlot);
+			this.pnlIMSI.Controls.Add(this.rdoManual);
+			this.pnlIMSI.Controls.Add(this.rdoActualInSlot);
+			this.pnlIMSI.Location = new System.Drawing.Point(0, 52);
+			this.pnlIMSI.Size = new System.Drawing.Size(223, 54);
 			// lblActualInSlot
 			this.lblActualInSlot.Location = new System.Drawing.Point(106, 1);
 			this.lblActualInSlot.Size = new System.Drawing.Size(117, 21);
@@ -167,7 +167,7 @@ namespace tallenor
 			// pnlContent
 			this.pnlContent.Controls.Add(this.tboProfile);
 			this.pnlContent.Controls.Add(this.lblProfile);
-			this.pnlContent.Controls.Add(this.pnlNetwork);
+			this.pnlContent.Controls.Add(this.pnlIMSI);
 			this.pnlContent.Controls.Add(this.lblIMSI);
 		}
 		//======================================================================

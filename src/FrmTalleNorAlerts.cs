@@ -168,7 +168,7 @@ namespace tallenor
 			this.chkbxAlertsActive.Location = new System.Drawing.Point(3, 6);
 			this.chkbxAlertsActive.Size = new System.Drawing.Size(128, 22);
 			this.chkbxAlertsActive.Text = ResourcesUI.GetResourceString("FrmAlerts.chkbxAlertsActive");
-			this.chkbxAlertsActive.CheckStateChanged += new System.EventHandler(this.cboAlertsActive_CheckStateChanged);
+			this.chkbxAlertsActive.CheckStateChanged += new System.EventHandler(this.chkbxAlertsActive_CheckStateChanged);
 
 		}
 
@@ -298,7 +298,7 @@ namespace tallenor
 			CloseMe();
 		}
 
-		private void cboAlertsActive_CheckStateChanged(object sender, EventArgs e)
+		private void chkbxAlertsActive_CheckStateChanged(object sender, EventArgs e)
 		{
 			if (!vbp) {
 				enableControls(chkbxAlertsActive.Checked);

@@ -5,7 +5,7 @@ using System.Data;
 
 namespace tallenor {
 public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
-  private uint CurrentCallType = ((uint)1);
+  private uint CurrentCallType = (uint)LogRecordType.logRecordVoice;
   private String txtVoiceCallMissed = "";
   private String txtVoiceCallIncoming = "";
   private String txtVoiceCallOutgoing = "";
@@ -70,22 +70,22 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
   /// </summary>
   public override string HelpText {
     get {
-      string _tmpStr = "";
+      string helpText = "";
       switch (CurrentCallType) {
-        case 1: 
-          _tmpStr = ResourcesUI.GetResourceString("FrmCallDetails.HelpVoice");        
+        case (uint)LogRecordType.logRecordVoice: 
+          helpText = ResourcesUI.GetResourceString("FrmCallDetails.HelpVoice");        
           break;
-        case 2: 
-          _tmpStr = ResourcesUI.GetResourceString("FrmCallDetails.HelpSMS"); 
+        case (uint)LogRecordType.logRecordSms: 
+          helpText = ResourcesUI.GetResourceString("FrmCallDetails.HelpSMS"); 
           break;
-        case 4: 
-          _tmpStr = ResourcesUI.GetResourceString("FrmCallDetails.HelpData");
+        case (uint)LogRecordType.logRecordData: 
+          helpText = ResourcesUI.GetResourceString("FrmCallDetails.HelpData");
         break;
         default:
-          _tmpStr = ""; 
+          helpText = ""; 
           break;
       }
-      return _tmpStr; 
+      return helpText; 
     }
   }
   
@@ -281,19 +281,19 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
   
   private void SetFields(uint typ, bool showHomeZone) {
     switch (typ) {
-    case 1:
+    case (uint)LogRecordType.logRecordVoice:
       SetVoiceFields(true);
       SetVoiceAndSmsFields(true, showHomeZone);
       SetSmsFields(false);
       SetDataFields(false);
     break;
-    case 2:
+    case (uint)LogRecordType.logRecordSms:
       SetSmsFields(true);
       SetVoiceAndSmsFields(true, showHomeZone);
       SetVoiceFields(false);
       SetDataFields(false);
     break;
-    case 4:
+    case (uint)LogRecordType.logRecordData:
       SetDataFields(true);
       SetVoiceFields(false);
       SetSmsFields(false);
@@ -305,8 +305,8 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
   private void FillCostValue(DataRowView drv) {
     if (AppSettings.CurrentProfileDirtyFlag == true || (bool)drv["ISCALCULATED"] == true) {
       // the current entry is calculated
-      UInt32 iC = (UInt32)drv["COST"];
-      lblCostValue.Text = AppSettings.CurrencySymbol + " " + ValueFormatter.CostFormatDisplay(iC);
+      UInt32 cost = (UInt32)drv["COST"];
+      lblCostValue.Text = AppSettings.CurrencySymbol + " " + ValueFormatter.CostFormatDisplay(cost);
     } else {
       lblCostValue.Text = "-" + ValueFormatter.DecimalSeparator + "--";
       }
@@ -337,20 +337,20 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
       bool isCalculated = (bool)drv["ISCALCULATED"];
       DbConn.getLocationInfo(MCC, MNC, out LID, out showHomeZone);
       CurrentCallType = (uint)drv["TYPE"];
-      if (CurrentCallType == 1 || CurrentCallType == 2 || CurrentCallType == 4) {
+      if (CurrentCallType == (uint)LogRecordType.logRecordVoice || CurrentCallType == (uint)LogRecordType.logRecordSms || CurrentCallType == (uint)LogRecordType.logRecordData) {
         UInt32 LogDirection =(UInt32)drv["DIRECTION"];
         switch (CurrentCallType) {
-          case 1: // voice
+          case (uint)LogRecordType.logRecordVoice:
             if ((bool)drv["MISSED"]) {
 		          Text = txtVoiceCallMissed;
 		          icoDirection.Image = globals.MissedVoiceIn_big;
               } else {
                 switch (LogDirection) {
-                  case 1: // incoming
+                  case (uint)LogDirectionType.directionIn:
                     Text = txtVoiceCallIncoming;
             		    icoDirection.Image = globals.NormalVoiceIn_big;
             		  break;
-                  case 2: // outgoing
+                  case (uint)LogDirectionType.directionOut:
                     Text = txtVoiceCallOutgoing;
     		            icoDirection.Image = globals.NormalVoiceOut_big;
               	  break;
@@ -361,13 +361,13 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
                   }
                 }
             break;
-          case 2: // sms
+          case (uint)LogRecordType.logRecordSms:
             switch (LogDirection) {
-              case 1: // incoming
+              case (uint)LogDirectionType.directionIn:
                 Text = txtSmsIncoming;
         		icoDirection.Image = globals.SmsIn_big;        		
         		break;
-              case 2: // outgoing
+              case (uint)LogDirectionType.directionOut:
                 Text = txtSmsOutgoing;
         		icoDirection.Image = globals.SmsOut_big;
             	break;
@@ -377,7 +377,7 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
            	    break;
                 }
             break;
-          case 4: // data
+          case (uint)LogRecordType.logRecordData:
             Text = txtDataConnection;
             icoDirection.Image = globals.DataInOut_big;
             break;
@@ -391,7 +391,7 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
         cbobxDestination.Items.Clear();
         cbobxConnection.Items.Clear();
         
-        if (CurrentCallType == 1 || CurrentCallType == 2) {
+        if (CurrentCallType == (uint)LogRecordType.logRecordVoice || CurrentCallType == (uint)LogRecordType.logRecordSms) {
           // read destinations for current Location.
           readDestinations(LID, (LogDirectionType)LogDirection);
           vbp = true;
@@ -403,7 +403,7 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
           drv["FK_BILLINGBASEID"] = destId;
           setCbobxDestination ((UInt32)drv["FK_BILLINGBASEID"]);
 		      chkbxHomeZone.Checked = (bool)drv["HOMEZONE"];
-          if (CurrentCallType == 1) {
+          if (CurrentCallType == (uint)LogRecordType.logRecordVoice) {
             lblDurationRealValue.Text = ValueFormatter.DateFormatDurationLong((uint)drv["DURATION"]) + " (" + txtReal + ")";
               if (isCalculated) {
                 lblDurationChargedValue.Text = ValueFormatter.DateFormatDurationLong ((uint)drv["DURATIONBILLED"]) + " (" + txtCharged + ")";
@@ -411,7 +411,7 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
                 lblDurationChargedValue.Text = "-" + ValueFormatter.SystemTimeSeparator + "--" + ValueFormatter.SystemTimeSeparator + "-- (" + txtCharged + ")";
                 }
             }
-          if (CurrentCallType == 2) {
+          if (CurrentCallType == (uint)LogRecordType.logRecordSms) {
             lblPartsRealValue.Text = ""+(uint)drv["PARTS"] + "  " + txtPCS + " (" + txtReal + ")";
               if (isCalculated) {
                 lblPartsChargedValue.Text = ""+(uint)drv["PARTSBILLED"] + "  " + txtPCS + " (" + txtCharged + ")";
@@ -422,7 +422,7 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
           
           lblToFromNameValue.Text = (String)drv["WHO"];
           lblToFromNumberValue.Text = (String)drv["NUMBER"];
-          } else if (CurrentCallType == 4) {
+          } else if (CurrentCallType == (uint)LogRecordType.logRecordData) {
           // read data connections for current location
           readDataConnections(LID);
           vbp = true;
@@ -431,11 +431,11 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
           drv["FK_BILLINGBASEID"] = dataConnectionID;
           setCbobxConnection ((UInt32)drv["FK_BILLINGBASEID"]);
             lblDataDurationValue.Text = ValueFormatter.DateFormatDurationLong((uint)drv["DATADUR"]);
-            lblBytesInOutValue.Text = ValueFormatter.ByteFormat((long)(uint)drv["BYTESIN"], false) + " " + txtIn + 
-                                      " / " +ValueFormatter.ByteFormat((long)(uint)drv["BYTESOUT"], false) + " " + txtOut;
-            lblBytesRealValue.Text = ValueFormatter.ByteFormat((long)(uint)drv["BYTES"], false) + " (" + txtReal + ")";
+            lblBytesInOutValue.Text = ValueFormatter.ByteFormat((uint)drv["BYTESIN"], false) + " " + txtIn + 
+                                      " / " +ValueFormatter.ByteFormat((uint)drv["BYTESOUT"], false) + " " + txtOut;
+            lblBytesRealValue.Text = ValueFormatter.ByteFormat((uint)drv["BYTES"], false) + " (" + txtReal + ")";
             if (isCalculated) {
-              lblBytesChargedValue.Text = ValueFormatter.ByteFormat((long)(uint)drv["BYTESBILLED"], false) + " (" + txtCharged + ")";
+              lblBytesChargedValue.Text = ValueFormatter.ByteFormat((uint)drv["BYTESBILLED"], false) + " (" + txtCharged + ")";
               } else {
                 lblBytesChargedValue.Text = "- (" + txtCharged + ")";
                 }
@@ -757,25 +757,25 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
   private void doResize() {
     if (pnlContent != null) {
       if (lblCostValue != null) {
-        int tmpWidth = pnlContent.InnerWidth;
-        int tmpHeight = pnlContent.InnerHeight;
-        if (tmpWidth != lastContWidth || tmpHeight != lastContHeight) {
+        int contWidth = pnlContent.InnerWidth;
+        int contHeight = pnlContent.InnerHeight;
+        if (contWidth != lastContWidth || contHeight != lastContHeight) {
           // *** WIDTH ***
           // *** Stretches ***
-          cbobxDestination.Width = tmpWidth- cbobxDestination.Left - 5;
-          cbobxConnection.Width = tmpWidth - cbobxConnection.Left - 5;
-          chkbxHomeZone.Width = tmpWidth - chkbxHomeZone.Left - 5;
+          cbobxDestination.Width = contWidth- cbobxDestination.Left - 5;
+          cbobxConnection.Width = contWidth - cbobxConnection.Left - 5;
+          chkbxHomeZone.Width = contWidth - chkbxHomeZone.Left - 5;
           
-          int nextleft = tmpWidth - btnUp.Width - 5;
+          int nextleft = contWidth - btnUp.Width - 5;
           this.btnUp.Left = nextleft;
           nextleft -= btnDown.Width + 6;
           this.btnDown.Left = nextleft;
           
-          divider1.Width = tmpWidth - divider1.Left - 5;
-          divider2.Width = tmpWidth - divider2.Left - 5;
+          divider1.Width = contWidth - divider1.Left - 5;
+          divider2.Width = contWidth - divider2.Left - 5;
           pnlContent.doResize();
-          lastContWidth = tmpWidth;
-          lastContHeight = tmpHeight;
+          lastContWidth = contWidth;
+          lastContHeight = contHeight;
           }
       }
     }
@@ -828,8 +828,8 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
       vbp = true;
       int i = 0;
       for (; i < cbobxConnection.Items.Count; i++) {
-        TalleNorDataConnectionLI _tmpDataConnectionLI = (TalleNorDataConnectionLI)cbobxConnection.Items[i];
-        if (_tmpDataConnectionLI.DataConnectionID == DataConnectionID) {
+        TalleNorDataConnectionLI connectionLI = (TalleNorDataConnectionLI)cbobxConnection.Items[i];
+        if (connectionLI.DataConnectionID == DataConnectionID) {
           break;
           }
         }
@@ -840,8 +840,8 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
       if (i < 0) {
           lblConnectionValue.Text = "";
         } else {
-          TalleNorDataConnectionLI _tmpDataConnectionLI = (TalleNorDataConnectionLI)cbobxConnection.Items[i];
-          lblConnectionValue.Text = _tmpDataConnectionLI.Name;
+          TalleNorDataConnectionLI connectionLI = (TalleNorDataConnectionLI)cbobxConnection.Items[i];
+          lblConnectionValue.Text = connectionLI.Name;
           }
       vbp = false; 
   }
@@ -850,8 +850,8 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
     vbp = true;
       int i = 0;
       for (; i < cbobxDestination.Items.Count; i++) {
-        TalleNorDestinationLI _tmpDestinationLI = (TalleNorDestinationLI)cbobxDestination.Items[i];
-        if (_tmpDestinationLI.DestinationID == DestinationID) {
+        TalleNorDestinationLI destinationLI = (TalleNorDestinationLI)cbobxDestination.Items[i];
+        if (destinationLI.DestinationID == DestinationID) {
           break;
           }
         }
@@ -868,9 +868,9 @@ public partial class FrmTalleNorCallDetails : tallenor.TalleNorSubForm {
       if (i >= 0) {
         DataRowView drv = CurrentDataRow;
 		    if (drv != null) {
-          TalleNorDestinationLI _tmpDestinationLI = (TalleNorDestinationLI)cbobxDestination.SelectedItem;
+          TalleNorDestinationLI destinationLI = (TalleNorDestinationLI)cbobxDestination.SelectedItem;
 		      UInt32 oldDestId = (UInt32)drv["FK_BILLINGBASEID"];
-		      UInt32 newDestId = _tmpDestinationLI.DestinationID;
+		      UInt32 newDestId = destinationLI.DestinationID;
 		      if (oldDestId != newDestId) {
             UInt32 LID;
             ushort MCC = (ushort)drv["MCC"];

@@ -80,7 +80,7 @@ namespace tallenor
 							uint dir      = (uint)drv["DIRECTION"];
 							switch (type)
 							{
-								case 1:
+								case (uint)LogRecordType.logRecordVoice:
 									if ((bool)drv["MISSED"])
 									{
 										img = globals.MissedVoiceIn_small;
@@ -89,27 +89,27 @@ namespace tallenor
 									{
 										switch (dir)
 										{
-											case 1:
+											case (uint)LogDirectionType.directionIn:
 												img = globals.NormalVoiceIn_small;
 												break;
-											case 2:
+											case (uint)LogDirectionType.directionOut:
 												img = globals.NormalVoiceOut_small;
 												break;
 										}
 									}
 									break;
-								case 2:
+								case (uint)LogRecordType.logRecordSms:
 									switch (dir)
 									{
-										case 1:
+										case (uint)LogDirectionType.directionIn:
 											img = globals.SmsIn_small;
 											break;
-										case 2:
+										case (uint)LogDirectionType.directionOut:
 											img = globals.SmsOut_small;
 											break;
 									}
 									break;
-								case 4:
+								case (uint)LogRecordType.logRecordData:
 									img = globals.DataInOut_small;
 									break;
 							}
@@ -131,16 +131,15 @@ namespace tallenor
 							ulong   dur  = (uint)drv["DURATION"];
 							uint    prts = (uint)drv["PARTS"];
 							ulong   data = (uint)drv["BYTES"];
-							bool    calc = (bool)drv["ISCALCULATED"];
 							switch (type)
 							{
-								case 1:
+								case (uint)LogRecordType.logRecordVoice:
 									s = ValueFormatter.DateFormatDurationShortCullWhenPossible(dur);
 									break;
-								case 2:
+								case (uint)LogRecordType.logRecordSms:
 									s = "" + prts;
 									break;
-								case 4:
+								case (uint)LogRecordType.logRecordData:
 									s = "" + ValueFormatter.ByteFormat((long)data,true);
 									break;
 							}
@@ -244,7 +243,7 @@ namespace tallenor
 				dgrdCallLog.setColTitle(3,ResourcesUI.GetResourceString("FrmCallLog.dgrdCol3"));
 				dgrdCallLog.setColTitle(4,ResourcesUI.GetResourceString("FrmCallLog.dgrdCol4"));
 				dgrdCallLog.setSortEnabled(0,false);
-				dgrdCallLog.setSortOrder(1,2); // sort column 1 descending
+				dgrdCallLog.setSortOrder(1, (int)SortDirection.descending); // sort column 1 descending
 				dgrdCallLog.ColumnFormatter = new ColumnFormatter();
 				vbp = false;
 
@@ -322,10 +321,10 @@ namespace tallenor
 			// Type
 			// ----
 			cbobxType.Items.Clear();
-			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem1"),0u));
-			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem2"),1u));
-			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem3"),2u));
-			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem4"),4u));
+			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem1"),(uint)LogRecordType.logRecordAll));
+			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem2"),(uint)LogRecordType.logRecordVoice));
+			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem3"),(uint)LogRecordType.logRecordSms));
+			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem4"),(uint)LogRecordType.logRecordData));
 
 			idxType++;
 			if(idxType>=cbobxType.Items.Count)
@@ -392,9 +391,9 @@ namespace tallenor
 			// Type
 			// ----
 			cbobxType.Items.Clear();
-			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem2"),1u));
-			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem3"),2u));
-			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem4"),4u));
+			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem2"),(uint)LogRecordType.logRecordVoice));
+			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem3"),(uint)LogRecordType.logRecordSms));
+			cbobxType.Items.Add(new FrmTalleNorCallLog.CallType(ResourcesUI.GetResourceString("FrmCallLog.cbobxTypeItem4"),(uint)LogRecordType.logRecordData));
 
 			idxType--;
 			if (idxType<0)
@@ -554,17 +553,17 @@ namespace tallenor
 				{
 					switch (calltype.TypeID)
 					{
-						case 1: // voice
+						case (uint)LogRecordType.logRecordVoice:
 							strFilter1 = "TYPE = 1";
 							strMissed  = "MISSED = FALSE AND ";
 							break;
-						case 2: // sms
+						case (uint)LogRecordType.logRecordSms:
 							strFilter1 = "TYPE = 2";
 							break;
-						case 4: // data
+						case (uint)LogRecordType.logRecordData:
 							strFilter1 = "TYPE = 4";
 							break;
-						case 0: // all
+						case (uint)LogRecordType.logRecordAll:
 							strFilter1  = "";
 							strFilter1a = " OR TYPE = 4";
 							break;
@@ -607,11 +606,11 @@ namespace tallenor
 
 					int SortedColumn = dgrdCallLog.getSortedColumn();
 					int SortOrderCol = dgrdCallLog.getSortOrder(SortedColumn);
-					if (SortOrderCol == 1)
+					if (SortOrderCol == (int)SortDirection.ascending)
 					{
 						strSortOrder = "ASC";
 					}
-					else if (SortOrderCol == 2)
+					else if (SortOrderCol == (int)SortDirection.descending)
 					{
 						strSortOrder = "DESC";
 					}
@@ -696,14 +695,14 @@ namespace tallenor
 				cbobxDirection.Items.Clear();
 
 				cbobxDirection.Items.Add(ResourcesUI.GetResourceString("FrmCallLog.cbobxDirectionItem1"));
-				if (ct.TypeID==1u || ct.TypeID==2u || ct.TypeID==0u)
+				if (ct.TypeID == (uint)LogRecordType.logRecordVoice || ct.TypeID == (uint)LogRecordType.logRecordSms || ct.TypeID == (uint)LogRecordType.logRecordAll)
 				{
 					cbobxDirection.Items.Add(ResourcesUI.GetResourceString("FrmCallLog.cbobxDirectionItem2"));
 					cbobxDirection.Items.Add(ResourcesUI.GetResourceString("FrmCallLog.cbobxDirectionItem3"));
 				}
 				if (TabControl.CurrentPage == 1)
 				{
-					if (ct.TypeID==1u || ct.TypeID==0u) // voice or all
+					if (ct.TypeID == (uint)LogRecordType.logRecordVoice || ct.TypeID == (uint)LogRecordType.logRecordAll) // voice or all
 					{
 						cbobxDirection.Items.Add(ResourcesUI.GetResourceString("FrmCallLog.cbobxDirectionItem4"));
 					}
@@ -711,7 +710,7 @@ namespace tallenor
 
 				cbobxDirection.Refresh();
 
-				if (ct.TypeID==4u || (ct.TypeID==2u && idxSave>2))
+				if (ct.TypeID == (uint)LogRecordType.logRecordData || (ct.TypeID == (uint)LogRecordType.logRecordSms && idxSave>2))
 				{
 					cbobxDirection.SelectedIndex=0;
 				}

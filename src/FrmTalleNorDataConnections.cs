@@ -79,9 +79,7 @@ namespace tallenor
         {
             get
             {
-                string sText = ResourcesUI.GetResourceString("FrmDataConnections.Help");
-
-                return sText;
+                return ResourcesUI.GetResourceString("FrmDataConnections.Help");
             }
         }
 
@@ -138,7 +136,7 @@ namespace tallenor
 
                 this.dgrdDataConnections.setColWidth(0, 0);
                 this.dgrdDataConnections.setColTitle(0, ResourcesUI.GetResourceString("FrmDataConnections.dgrdCol1"));
-                this.dgrdDataConnections.setSortOrder(0, 1);
+                this.dgrdDataConnections.setSortOrder(0, (int)SortDirection.ascending);
                 this.dgrdDataConnections.ColumnFormatter = new ColumnFormatter();
 
 
@@ -176,8 +174,8 @@ namespace tallenor
                 int sortCol = dgrdDataConnections.getSortedColumn();
                 int newSortOrder = dgrdDataConnections.getSortOrder(sortCol);
 
-                if (newSortOrder == 1) { sOrder = "ASC"; }
-                else if (newSortOrder == 2) { sOrder = "DESC"; }
+                if (newSortOrder == (int)SortDirection.ascending) { sOrder = "ASC"; }
+                else if (newSortOrder == (int)SortDirection.descending) { sOrder = "DESC"; }
 
                 switch (sortCol)
                 {

@@ -145,11 +145,11 @@ namespace tallenor
             TalleNorIncrementDataTime tmpId;
             if (isByte)
             {
-                long[] byets = new long[] { 1, 1024, 10240, 102400, 1024 * 1024 };
+                long[] bytes = new long[] { 1, 1024, 10240, 102400, 1024 * 1024 };
 
-                for (int i = 0; i < byets.Length; i++)
+                for (int i = 0; i < bytes.Length; i++)
                 {
-                    tmpId = new TalleNorIncrementDataTime(byets[i], true);
+                    tmpId = new TalleNorIncrementDataTime(bytes[i], true);
                     cbobxPerIncrement.Items.Add(tmpId);
                 }
                 cbobxFreeTrafficUnit.Items.Add(txtKB);
@@ -157,11 +157,11 @@ namespace tallenor
             }
             else
             {
-                long[] secsa = new long[] { 1, 10, 60, 600, 3600 };
+                long[] seconds = new long[] { 1, 10, 60, 600, 3600 };
 
-                for (int i = 0; i < secsa.Length; i++)
+                for (int i = 0; i < seconds.Length; i++)
                 {
-                    tmpId = new TalleNorIncrementDataTime(secsa[i], false);
+                    tmpId = new TalleNorIncrementDataTime(seconds[i], false);
                     cbobxPerIncrement.Items.Add(tmpId);
                 }
                 cbobxFreeTrafficUnit.Items.Add(txtMin);

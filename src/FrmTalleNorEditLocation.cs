@@ -47,12 +47,12 @@ namespace tallenor
 		{
 			bool enableDelete = false;
 
-			uint activeLocationID = (uint) AppSettings.ActiveLocationID(AppSettings.CurrentProfileID);
+			uint activeLocationID = AppSettings.ActiveLocationID(AppSettings.CurrentProfileID);
 			DataRowView drv = CurrentDataRow;
 			if (drv != null)
 			{
-				uint nextLocationID = (uint) drv["ID"];
-				if (nextLocationID != activeLocationID) enableDelete = true;
+				uint locationID = (uint) drv["ID"];
+				if (locationID != activeLocationID) enableDelete = true;
 			}
 
 			base.SetMenu(men);
@@ -102,7 +102,7 @@ namespace tallenor
 						dgrdLocationNetworks.setColTitle(0, ResourcesUI.GetResourceString("FrmEditLocation.dgrdCol1"));
 						dgrdLocationNetworks.setColTitle(1, ResourcesUI.GetResourceString("FrmEditLocation.dgrdCol2"));
 						dgrdLocationNetworks.setColTitle(2, ResourcesUI.GetResourceString("FrmEditLocation.dgrdCol3"));
-						dgrdLocationNetworks.setSortOrder(0,1);
+						dgrdLocationNetworks.setSortOrder(0, (int)SortDirection.ascending);
 						dgrdLocationNetworks.ColumnFormatter = new ColumnFormatter();
 
 						vbp = false;
@@ -243,8 +243,8 @@ namespace tallenor
 				int SortedColumn = dgrdLocationNetworks.getSortedColumn();
 				int sortorder = dgrdLocationNetworks.getSortOrder(SortedColumn);
 			
-				if (sortorder == 1) {sortDir = "ASC";}
-				else if (sortorder == 2) {sortDir = "DESC";}
+				if (sortorder == (int)SortDirection.ascending) {sortDir = "ASC";}
+				else if (sortorder == (int)SortDirection.descending) {sortDir = "DESC";}
 			
 				switch(SortedColumn)
 				{

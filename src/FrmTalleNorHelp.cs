@@ -72,20 +72,20 @@ namespace tallenor
 				}
 		//------------------------------------------------------------------------
 		//------------------------------------------------------------------------
-		private AutoSizeLabel tboHelpText;
+		private AutoSizeLabel lblHelpText;
 		private void InitializeComponentS()
 		{
-			tboHelpText = new AutoSizeLabel();
-			tboHelpText.Parent = this.pnlContent;
-			tboHelpText.AutoHeight = true;
-			tboHelpText.Bounds = new Rectangle(0,0,220,16);
+			lblHelpText = new AutoSizeLabel();
+			lblHelpText.Parent = this.pnlContent;
+			lblHelpText.AutoHeight = true;
+			lblHelpText.Bounds = new Rectangle(0,0,220,16);
 			FrmTalleNorMain pf = (FrmTalleNorMain) ParentForm;
-			tboHelpText.Text = pf.refFrmActiveHelp.HelpText;
+			lblHelpText.Text = pf.refFrmActiveHelp.HelpText;
 		}
 		//------------------------------------------------------------------------
 		private void doResize()
 		{
-			if ((pnlContent != null) && (tboHelpText != null))
+			if ((pnlContent != null) && (lblHelpText != null))
 			{
 				int ContWidth = pnlContent.InnerWidth;
 				int ContHeight = pnlContent.InnerHeight;
@@ -93,11 +93,11 @@ namespace tallenor
 				{
 					if (pnlContent.Height > ContHeight)
 					{
-						tboHelpText.Width = ContWidth - 2;
+						lblHelpText.Width = ContWidth - 2;
 					}
 					else
 					{
-						tboHelpText.Width = ContWidth;
+						lblHelpText.Width = ContWidth;
 					}
 					pnlContent.doResize();
 					lastContWidth = ContWidth;

@@ -145,16 +145,16 @@ namespace tallenor
         {
             get
             {
-                DataRowView foo = null;
+                DataRowView drv = null;
                 if (this.CurrentDataTable != null)
                 {
                     int row = this.SelectedRow;
                     if (row >= 0)
                     {
-                        foo = this.CurrentDataTable.DefaultView[row];
+                        drv = this.CurrentDataTable.DefaultView[row];
                     }
                 }
-                return foo;
+                return drv;
             }
         }
 		#endregion

@@ -100,16 +100,16 @@ namespace tallenor
         {
             get
             {
-                DataRowView foo = null;
+                DataRowView drv = null;
                 if (this.CurrentDataTable != null)
                 {
                     int row = this.SelectedRow;
                     if (row >= 0)
                     {
-                        foo = this.CurrentDataTable.DefaultView[row];
+                        drv = this.CurrentDataTable.DefaultView[row];
                     }
                 }
-                return foo;
+                return drv;
             }
         }
         #endregion
@@ -184,7 +184,7 @@ namespace tallenor
             this.chkbxHomeZone.Location = new System.Drawing.Point(3, 6);
             this.chkbxHomeZone.Size = new System.Drawing.Size(132, 18);
             this.chkbxHomeZone.Text = ResourcesUI.GetResourceString("FrmHomeZone.chkbxHomeZone"); 
-            this.chkbxHomeZone.CheckStateChanged += new System.EventHandler(this.chkbxDefaultDest_CheckStateChanged);
+            this.chkbxHomeZone.CheckStateChanged += new System.EventHandler(this.chkbxHomeZone_CheckStateChanged);
         }
         #endregion
        
@@ -225,7 +225,7 @@ namespace tallenor
             CloseMe();
         }
     
-        private void chkbxDefaultDest_CheckStateChanged(object sender, EventArgs e)
+        private void chkbxHomeZone_CheckStateChanged(object sender, EventArgs e)
         {
         }
         #endregion

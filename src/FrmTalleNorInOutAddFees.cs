@@ -256,8 +256,8 @@ namespace tallenor
 			this.menuItemCancel.Text = ResourcesUI.GetResourceString("FrmInOutAddFees.menuCancel");
 			this.menuItemCancel.Click += new System.EventHandler(this.menuItemCancel_Click);
 
-			((Menu)men).MenuItems.Add(this.menuItemOK);
-			((Menu)men).MenuItems.Add(this.menuItemCancel);
+			men.MenuItems.Add(this.menuItemOK);
+			men.MenuItems.Add(this.menuItemCancel);
 		}
 
 		public override void InitializeContent()

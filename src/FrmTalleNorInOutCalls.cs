@@ -230,15 +230,15 @@ namespace tallenor
 			if (this.CurrentDestDataTable != null)
 			{
 				string sort = "";
-				string sortCnl = "";
+				string sortColumnName = "";
 				string sortOrder = "";
 
 				int sortCol = this.dgrdInOutDestinations.getSortedColumn();
 				int sortO = this.dgrdInOutDestinations.getSortOrder(sortCol);
 
-				if (sortO == 1)					// ascending
+				if (sortO == (int)SortDirection.ascending)
 					sortOrder = "ASC";
-				else if (sortO == 2)			// descending
+				else if (sortO == (int)SortDirection.descending)
 					sortOrder = "DESC";
 				else													// no order
 					sortOrder = "";
@@ -246,14 +246,14 @@ namespace tallenor
 				switch (sortCol)
 				{
 					case 0:
-						sortCnl = "NAME";
+						sortColumnName = "NAME";
 						break;
 					default:
-						sortCnl = "";
+						sortColumnName = "";
 						break;
 				}
-				if (sortCnl != "")
-					sort = sortCnl;
+				if (sortColumnName != "")
+					sort = sortColumnName;
 
 				if (sortOrder != "")
 					sort = sort + " " + sortOrder;
@@ -359,8 +359,8 @@ namespace tallenor
 			this.menuItemNewDestination.Click += new System.EventHandler(this.menuItemNewDestination_Click);
 			this.menuItemMenu.MenuItems.Add(this.menuItemNewDestination);
 
-			((Menu)men).MenuItems.Add(this.menuItemDone);
-			((Menu)men).MenuItems.Add(this.menuItemMenu);
+			men.MenuItems.Add(this.menuItemDone);
+			men.MenuItems.Add(this.menuItemMenu);
 		}
 
 		public override void InitializeContent()
@@ -382,7 +382,7 @@ namespace tallenor
 					colString = ResourcesUI.GetResourceString("FrmInOutCalls.dgrdInOutDestinationsTitleOut");
 				
 				dgrdInOutDestinations.setColTitle(0, colString);
-				dgrdInOutDestinations.setSortOrder(0, 1);
+				dgrdInOutDestinations.setSortOrder(0, (int)SortDirection.ascending);
 				dgrdInOutDestinations.ColumnFormatter = new ColumnFormatter();
 				vbp = false;
 

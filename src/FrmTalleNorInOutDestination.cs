@@ -188,10 +188,10 @@ namespace tallenor
 				DataRowView dr = null;
 				if (this.CurrentDataTable != null)
 				{
-					int tmp = this.SelectedRow;
-					if (tmp >= 0) 
+					int row = this.SelectedRow;
+					if (row >= 0) 
 					{
-						dr = this.CurrentDataTable.DefaultView[tmp];
+						dr = this.CurrentDataTable.DefaultView[row];
 					}		
 				}
 				return dr;
@@ -455,12 +455,12 @@ namespace tallenor
 
 					if (changed) 
 					{
-						bool allfieldschanged = false;
-						if ((bool)dr_org["NEWRECORD"]) allfieldschanged = true;
-						if ((uint)dr_org["DIRECTION"] != (uint)dr["DIRECTION"]) allfieldschanged = true;
-						if ((uint)dr_org["FK_LOCATIONID"] != (uint)dr["FK_LOCATIONID"]) allfieldschanged = true;
-						if ((bool)dr_org["ISDEFAULT"] != (bool)dr["ISDEFAULT"]) allfieldschanged = true;
-						if (allfieldschanged) 
+						bool anyFieldChanged = false;
+						if ((bool)dr_org["NEWRECORD"]) anyFieldChanged = true;
+						if ((uint)dr_org["DIRECTION"] != (uint)dr["DIRECTION"]) anyFieldChanged = true;
+						if ((uint)dr_org["FK_LOCATIONID"] != (uint)dr["FK_LOCATIONID"]) anyFieldChanged = true;
+						if ((bool)dr_org["ISDEFAULT"] != (bool)dr["ISDEFAULT"]) anyFieldChanged = true;
+						if (anyFieldChanged) 
 						{
 							AppSettings.CurrentProfileDirtyFlag = true;
 						}
@@ -663,22 +663,22 @@ namespace tallenor
 					this.lblOffpeak.Left = left;
 					this.chkbxWeekend.Left = left - 19;
 				
-					int tmp1 = this.chkbxWeekend.Right + 2;
-					int tmp2 = w - this.tboPeak.Width - this.lblPeakCurrency.Width - 4;
-					if (tmp2 > 122) tmp2 = 122;
-					if (tmp1 <  tmp2) tmp1 = tmp2;
+					int tboLeft = this.chkbxWeekend.Right + 2;
+					int alignedLeft = w - this.tboPeak.Width - this.lblPeakCurrency.Width - 4;
+					if (alignedLeft > 122) alignedLeft = 122;
+					if (tboLeft <  alignedLeft) tboLeft = alignedLeft;
 				
-					this.tboIncrements1.Left = tmp1;
+					this.tboIncrements1.Left = tboLeft;
 					this.lblSlash.Left = tboIncrements1.Right + 2;
 					this.tboIncrements2.Left = lblSlash.Right + 3;
 
-					this.tboPeak.Left = tmp1;
+					this.tboPeak.Left = tboLeft;
 					this.lblPeakCurrency.Left = this.tboPeak.Right + 2;
-					this.tboOffpeak.Left = tmp1;
+					this.tboOffpeak.Left = tboLeft;
 					this.lblOffpeakCurrency.Left = this.tboOffpeak.Right + 2;
-					this.tboWeekend.Left = tmp1;
+					this.tboWeekend.Left = tboLeft;
 					this.lblWeekendCurrency.Left = this.tboWeekend.Right + 2;
-					this.tboSMS.Left = tmp1;
+					this.tboSMS.Left = tboLeft;
 					this.lblSmsCurrency.Left = this.tboSMS.Right + 2;
 					this.lblAdditionalFees.Left = this.clklblAdditionalFees.Right + 12;
 

@@ -208,17 +208,15 @@ namespace tallenor
             this.dgrdInOutNumberPattern.Location = new System.Drawing.Point(1, 1);
             this.dgrdInOutNumberPattern.Size = new System.Drawing.Size(222, 154);
 
-            this.dgrdInOutNumberPattern.RowMouseDown += new TalleNorDataGrid.RowMouseDownEvent(this.dgrdOutgoingDestinations_RowMouseDown);
-            this.dgrdInOutNumberPattern.ColHeadMouseDown += new TalleNorDataGrid.ColHeadMouseDownEvent(this.dgrdOutgoingDestinations_ColHeadMouseDown);
+            this.dgrdInOutNumberPattern.RowMouseDown += new TalleNorDataGrid.RowMouseDownEvent(this.dgrdInOutNumberPattern_RowMouseDown);
+            this.dgrdInOutNumberPattern.ColHeadMouseDown += new TalleNorDataGrid.ColHeadMouseDownEvent(this.dgrdInOutNumberPattern_ColHeadMouseDown);
         }
 
         public override string HelpText
         {
             get
             {
-                string sText = ResourcesUI.GetResourceString("FrmInOutEditDestination.Help");
-
-                return sText;
+                return ResourcesUI.GetResourceString("FrmInOutEditDestination.Help");
             }
         }
 
@@ -309,7 +307,7 @@ namespace tallenor
 
                 this.dgrdInOutNumberPattern.setColWidth(0, 0);
                 this.dgrdInOutNumberPattern.setColTitle(0, ResourcesUI.GetResourceString("FrmInOutEditDestination.dgrdInOutNumberPatternTitle"));
-                this.dgrdInOutNumberPattern.setSortOrder(0, 1);
+                this.dgrdInOutNumberPattern.setSortOrder(0, (int)SortDirection.ascending);
                 this.dgrdInOutNumberPattern.ColumnFormatter = new ColumnFormatter();
 
                 vbp = false;
@@ -344,8 +342,8 @@ namespace tallenor
                 int sortCol = dgrdInOutNumberPattern.getSortedColumn();
                 int newSortOrder = dgrdInOutNumberPattern.getSortOrder(sortCol);
 
-                if (newSortOrder == 1) { sOrder = "ASC"; }
-                else if (newSortOrder == 2) { sOrder = "DESC"; }
+                if (newSortOrder == (int)SortDirection.ascending) { sOrder = "ASC"; }
+                else if (newSortOrder == (int)SortDirection.descending) { sOrder = "DESC"; }
 
                 switch (sortCol)
                 {
@@ -456,23 +454,23 @@ namespace tallenor
 
         private void menuItemDeleteDestination_Click(object sender, EventArgs e)
         {
-            uint destID = 0;
-            uint numberID = 0;
+            uint locationID = 0;
+            uint destinationID = 0;
 
             if (CurrentDataTable != null)
             {
                 DataRowView drv = CurrentDataRow;
-                destID = 0;
-                numberID = 0;
+                locationID = 0;
+                destinationID = 0;
 
                 if (drv != null)
                 {
-                    destID = (uint)drv["FK_LOCATIONID"];
-                    numberID = (uint)drv["ID"];
+                    locationID = (uint)drv["FK_LOCATIONID"];
+                    destinationID = (uint)drv["ID"];
 
                     if (CurrentDataTable.DeleteCurrentRow())
                     {
-                        int Rv = DbConn.tallenor_deleteDestination(AppSettings.CurrentProfileID, destID, numberID);
+                        int Rv = DbConn.tallenor_deleteDestination(AppSettings.CurrentProfileID, locationID, destinationID);
                         if (Rv == DbConn.ERROR_SUCCESS)
                         {
                             AppSettings.CurrentProfileDirtyFlag = true;
@@ -502,7 +500,7 @@ namespace tallenor
             }
         }
 
-        private void dgrdOutgoingDestinations_ColHeadMouseDown(object sender, int ColIdx)
+        private void dgrdInOutNumberPattern_ColHeadMouseDown(object sender, int ColIdx)
         {
             if (!vbp)
             {
@@ -510,7 +508,7 @@ namespace tallenor
             }
         }
 
-        private void dgrdOutgoingDestinations_RowMouseDown(object sender, int row)
+        private void dgrdInOutNumberPattern_RowMouseDown(object sender, int row)
         {
             if (CurrentNumberDataTable != null)
             {

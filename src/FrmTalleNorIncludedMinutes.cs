@@ -229,16 +229,16 @@ namespace tallenor
             DataRowView dr = this.CurrentDataRow;
             if (dr != null)
             {
-                bool eUnlim = false;
+                bool anyIncluded = false;
 
                 bool eAnyt = (bool)dr["USEANYTIME"];
 
-                eUnlim = (bool)dr["UNLIMITEDANYTIME"] || ((uint)dr["INCLUDEDVOICEANYTIME"] != 0);
-                eUnlim = eUnlim || (bool)dr["UNLIMITEDPEAK"] || ((uint)dr["INCLUDEDMINPEAK"] != 0);
-                eUnlim = eUnlim || (bool)dr["UNLIMITEDOFFPEAK"] || ((uint)dr["INCLUDEDMINOFFPEAK"] != 0);
-                eUnlim = eUnlim || (bool)dr["UNLIMITEDWEEKEND"] || ((uint)dr["INCLUDEDMINWEEKEND"] != 0);
+                anyIncluded = (bool)dr["UNLIMITEDANYTIME"] || ((uint)dr["INCLUDEDVOICEANYTIME"] != 0);
+                anyIncluded = anyIncluded || (bool)dr["UNLIMITEDPEAK"] || ((uint)dr["INCLUDEDMINPEAK"] != 0);
+                anyIncluded = anyIncluded || (bool)dr["UNLIMITEDOFFPEAK"] || ((uint)dr["INCLUDEDMINOFFPEAK"] != 0);
+                anyIncluded = anyIncluded || (bool)dr["UNLIMITEDWEEKEND"] || ((uint)dr["INCLUDEDMINWEEKEND"] != 0);
 
-                if (!eUnlim)
+                if (!anyIncluded)
                 {
                     this.rdoNoIncluded.Checked = true;
                 }

@@ -367,7 +367,7 @@ namespace tallenor
 			int spareWidth = btnArrowRight.Left - (btnArrowLeft.Left + btnArrowLeft.Width) - 6;
 			VisMainButton = (int)((float)spareWidth / (float)btnCallLog.Width);
 			int spareDistance = (int)((float)spareWidth / (float)VisMainButton);
-			int fromScrollarrows = (int)((spareWidth - ((VisMainButton -1) * spareDistance + btnCallLog.Width))/2) + 3;
+			int fromScrollarrows = (spareWidth - ((VisMainButton -1) * spareDistance + btnCallLog.Width))/2 + 3;
 
 			int i, x;
 			int p = btnArrowLeft.Left + btnArrowLeft.Width + fromScrollarrows;
@@ -2039,7 +2039,7 @@ namespace tallenor
 						// Set subform size
 						int j;
 
-						int hOffset = 0;
+						int subFormHeight = 0;
 						TalleNorSubForm SubFrm;
 						for (j=0; j<cntOpen; j++)
 						{
@@ -2048,10 +2048,10 @@ namespace tallenor
 							{
 								SubFrm.Width = this.Width;
 								if (SubFrm.Top > 0)
-									hOffset = this.Height - this.TopOffset;
+									subFormHeight = this.Height - this.TopOffset;
 								else
-									hOffset = this.Height;
-								SubFrm.Height = hOffset;
+									subFormHeight = this.Height;
+								SubFrm.Height = subFormHeight;
 							}
 						}
 					}
@@ -2221,7 +2221,7 @@ namespace tallenor
             {
                 if (MenuMode != 0)
                 {
-                    int firstKeyCode = FirstMainButton;
+                    int newFirstMainButton = FirstMainButton;
 
                     // Tastenhandler Left-Rigth-Enter
                     if (e.KeyCode == Keys.Left)
@@ -2229,7 +2229,7 @@ namespace tallenor
                         if (SelectedMainButton < 0)
                         {
                             SelectedMainButton = 0;
-                            firstKeyCode = SelectedMainButton;
+                            newFirstMainButton = SelectedMainButton;
                         }
                         else
                         {
@@ -2237,16 +2237,16 @@ namespace tallenor
                             if (SelectedMainButton < 0)
                             {
                                 SelectedMainButton = 5;
-                                firstKeyCode = SelectedMainButton - (VisMainButton - 1);
+                                newFirstMainButton = SelectedMainButton - (VisMainButton - 1);
                             }
                             else if (FirstMainButton > SelectedMainButton)
-                                firstKeyCode = SelectedMainButton;
+                                newFirstMainButton = SelectedMainButton;
                         }
 
                         // Scroll bar if needed!
-                        if (FirstMainButton != firstKeyCode)
+                        if (FirstMainButton != newFirstMainButton)
                         {
-                            FirstMainButton = firstKeyCode;
+                            FirstMainButton = newFirstMainButton;
                             OrderMainButton(this.pnlContent.Width);
                         }
                         MainButton[SelectedMainButton].Focus();
@@ -2257,7 +2257,7 @@ namespace tallenor
                         if (SelectedMainButton < 0)
                         {
                             SelectedMainButton = 0;
-                            firstKeyCode = SelectedMainButton;
+                            newFirstMainButton = SelectedMainButton;
                         }
                         else
                         {
@@ -2265,16 +2265,16 @@ namespace tallenor
                             if (SelectedMainButton > 5)
                             {
                                 SelectedMainButton = 0;
-                                firstKeyCode = SelectedMainButton;
+                                newFirstMainButton = SelectedMainButton;
                             }
                             else if (FirstMainButton < SelectedMainButton - (VisMainButton - 1))
-                                firstKeyCode = SelectedMainButton - (VisMainButton - 1);
+                                newFirstMainButton = SelectedMainButton - (VisMainButton - 1);
                         }
 
                         // Scroll bar if needed!
-                        if (FirstMainButton != firstKeyCode)
+                        if (FirstMainButton != newFirstMainButton)
                         {
-                            FirstMainButton = firstKeyCode;
+                            FirstMainButton = newFirstMainButton;
                             OrderMainButton(this.pnlContent.Width);
                         }
                         MainButton[SelectedMainButton].Focus();

@@ -133,7 +133,7 @@ namespace tallenor
 				dgrdManageLocations.setColTitle(1, ResourcesUI.GetResourceString("FrmManageLocations.dgrdCol2"));
 
 				// Standardmässig nach einer Locationtabelle sortieren
-				dgrdManageLocations.setSortOrder(0, 1);
+				dgrdManageLocations.setSortOrder(0, (int)SortDirection.ascending);
 
 				dgrdManageLocations.ColumnFormatter = new ColumnFormatter();
 
@@ -217,13 +217,13 @@ namespace tallenor
 				int sortCol = this.dgrdManageLocations.getSortedColumn();
 				int sortOrd = this.dgrdManageLocations.getSortOrder(sortCol);
 
-				if (sortOrd == 1)
+				if (sortOrd == (int)SortDirection.ascending)
 				{
 					sordir = "ASC";
 				}
 				else
 				{
-					if (sortOrd == 2)
+					if (sortOrd == (int)SortDirection.descending)
 					{
 						sordir = "DESC";
 					}

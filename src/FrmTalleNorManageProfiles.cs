@@ -135,7 +135,7 @@ namespace tallenor
 				dgrdManageProfiles.setColTitle(1, ResourcesUI.GetResourceString("FrmManageProfiles.dgrdCol2"));
 
 				// Standardmässig nach einer Profiletabelle sortieren
-				dgrdManageProfiles.setSortOrder(0, 1);
+				dgrdManageProfiles.setSortOrder(0, (int)SortDirection.ascending);
 
 				dgrdManageProfiles.ColumnFormatter = new ColumnFormatter();
 
@@ -219,13 +219,13 @@ namespace tallenor
 				int sortCol = this.dgrdManageProfiles.getSortedColumn();
 				int sortOrd = this.dgrdManageProfiles.getSortOrder(sortCol);
 
-				if (sortOrd == 1)
+				if (sortOrd == (int)SortDirection.ascending)
 				{
 					sordir = "ASC";
 				}
 				else
 				{
-					if (sortOrd == 2)
+					if (sortOrd == (int)SortDirection.descending)
 					{
 						sordir = "DESC";
 					}

@@ -109,9 +109,7 @@ namespace tallenor
         {
             get
             {
-                string sText = ResourcesUI.GetResourceString( "FrmNewRateplanDownloaded.Help" );
-
-                return sText;
+                return ResourcesUI.GetResourceString( "FrmNewRateplanDownloaded.Help" );
             }
         }
 
@@ -246,7 +244,7 @@ namespace tallenor
                     if (newProfileID > 0)
                     {
                         curr.CurrentID = newProfileID;
-                        DataRowView dr = (DataRowView)curr.CurrentDataRow;
+                        DataRowView dr = curr.CurrentDataRow;
                         if (dr != null)
                         {
                             curr.ClearAllIsActiveFlags();
@@ -261,7 +259,7 @@ namespace tallenor
                             if (currentIMSIProfID > 0)
                             {
                                 curr.CurrentID = currentIMSIProfID;
-                                dr = (DataRowView)curr.CurrentDataRow;
+                                dr = curr.CurrentDataRow;
                                 if (dr != null)
                                 {
                                     dr["IMSI"] = "";

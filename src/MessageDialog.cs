@@ -23,8 +23,7 @@ namespace tallenor
             }
          else
             {
-            string SS = "Text Text Text Text Text Text Text Text ";
-            ret = MessageBox.Show(SS,"Caption",MessageBoxButtons.OKCancel,MessageBoxIcon.Hand,MessageBoxDefaultButton.Button1);
+            ret = MessageBox.Show("Text Text Text Text Text Text Text Text ","Caption",MessageBoxButtons.OKCancel,MessageBoxIcon.Hand,MessageBoxDefaultButton.Button1);
             }
          return ret;
          }
