@@ -1,205 +1,207 @@
-using System.Xml.Serialization;
-
 namespace tallenor
 {
-	/// <summary>
-	/// Zusammenfassung für TallenorDateTime.
-	/// </summary>
-	public class TallenorDateTime
+	using System;
+	using System.Collections;
+
+	public class TalleNorPeriod : IComparer
 	{
-		#region cococonstants
-		// time constants
-		public int firstYear=1970;
-		public int numberOfYears=128;
-		public int lastYear=2097;
-		// recurrent time bases
-		public int secondsInSeconds=1;
-		public int minutesInSeconds=60;
-		public int hoursInMinutes=60;
-		public int hoursInSeconds=3600;//60*60;
-		public int hoursPerDay=24;
-		public int daysInSeconds=86400;//60*60*24;
-		public int daysInWeek=7;
-		public int daysInYear=365;
-		public int daysInLeapYear=366;
-		public int daysInFourYears=1461; // 365*4+1
-		public int monthsInYear=12;
+		private int m_Year;
+		private int m_Month;
 
-		// days before each month
-		public static readonly int[] daysInPrevMonths=new int[]{0,31,59,90,120,151,181,212,243,273,304,334};
-        
-            // Datatype which incorporates all information stored in one DB entry
-        public struct TallenorDateTimeType
-        {
-            public int year;
-            public int month;
-            public int day;
-            public int hour;
-            public int minute;
-            public int second;
-        }
-        public struct TallenorDateType
-        {
-            private int year;
-            private int month;
-            private int day;
-        }
-        public struct TallenorTimeType
-        {
-            private int hour;
-            private int minute;
-            private int second;
-        }
-		private TallenorDateTimeType cdtt;
-		// type holding the complete dt without
-		// any wanted day/month specs
-		public TallenorDateType date;
-		private long seconds;
-		private int timezone;
+		private bool m_ShortDescription = true;
 
-		private int year;
-		private int month;
-		private int day;
-		private int hour;
-		private int minute;
-		private int second;
-		private void DatetimeToSeconds()
+		public enum SortOrder
 		{
+			ASC = 1,
+			DESC = -1
 		}
-		private void SecondsToDatetime()
+
+		private int sortOrder = (int)SortOrder.ASC;
+
+		// Constructor
+
+		public TalleNorPeriod()
 		{
 		}
 
-		public static int DaysInMonth(int month, int year)
+		public TalleNorPeriod(int Year, int Month)
+				: this()
 		{
-			return 1;
-		}
-		#endregion
-		#region complex mutators
-		public virtual void Externalize()
-		{
+			this.Year = Year;
+			this.Month = Month;
 		}
 
-		public virtual void Internalize()
+		public TalleNorPeriod(SortOrder sortOrder)
 		{
-		}
-		#endregion
-		#region simple mutators
-		public virtual void SetNow()
-		{
-		}
-		#endregion
-		#region primitive accessors
-		public long GetDatetime()
-		{
-			return 1;
-		}
-		public void SetDatetime(long seconds)
-		{
+			this.sortOrder = (int)sortOrder;
 		}
 
-		public int GetTimezone()
+		public string Name
 		{
-			return 1;
-		}
-		public void SetTimezone(int tz)
-		{
+			get
+			{
+
+				string s = "";
+
+				if (this.Year < 0)
+				{
+					s = ResourcesUI.GetResourceString("TalleNorPeriod.All");
+				}
+				else
+				{
+
+
+					TalleNorPeriod now = ByDate(DateTime.Now);
+
+
+					if (this.Year == (int)now.Year && this.Month == (int)now.Month)
+					{
+						string cur = ResourcesUI.GetResourceString("TalleNorPeriod.Current");
+						if (ShortDescription)
+							s = cur;
+						else
+							s = cur + " (" + DateDescription + ")";
+					}
+					else
+					{
+						if (ShortDescription)
+							s = ValueFormatter.asMonthYearDate(Month, Year);
+						else
+							s = ValueFormatter.MonthNameShort(Month) + " (" + DateDescription + ")";
+					}
+
+				}
+
+
+				return s;
+			}
 		}
 
-		public TallenorDateTimeType GetDateTimeType()
+		public string DateDescription
 		{
-			cdtt.day=day;
-			cdtt.month=month;
-			cdtt.year=year;
-			cdtt.hour=hour;
-			cdtt.minute=minute;
-			cdtt.second=second;
-			return cdtt;
+			get
+			{
+				string s = "";
+
+				DateTime start = new DateTime();
+				DateTime end = new DateTime();
+
+				try
+				{
+					start = Start;
+
+					end = start.AddMonths(1);
+					end = end.AddDays(-1);
+					end = end.AddHours(23);
+					end = end.AddMinutes(59);
+					end = end.AddSeconds(59);
+				}
+				catch
+				{
+				}
+
+				s += ValueFormatter.asDayMonthYearShortShortDate(start.ToFileTimeUtc());
+				s += " - ";
+				s += ValueFormatter.asDayMonthYearShortShortDate(end.ToFileTimeUtc());
+
+				return s;
+			}
 		}
 
-		// operations on date
-		public TallenorDateType GetDate()
+
+		// the period's first day: with billing day 1 the first of the month named, else the billing day of the month before
+		public DateTime Start
 		{
-			return date;
-		}
-		public void SetDate(TallenorDateType date)
-		{
-		}
-		
-		// operations on time
-		public void GetTime()
-		{
-		}
-		public void SetTime(TallenorTimeType time)
-		{
-		}
-		#endregion
-		#region individual accessors
-		// year
-		public int GetYear()
-		{
-			return year;
+			get
+			{
+				int billingDay = AppSettings.BillingDate;
+
+				DateTime start = new DateTime(this.Year, this.Month, billingDay, 0, 0, 0);
+
+				if (billingDay != 1)
+					start = start.AddMonths(-1);
+
+				return start;
+			}
 		}
 
-		public void SetYear(int y)
+		// the period that holds the date: from the billing day on, the one named after the next month
+		public static TalleNorPeriod ByDate(DateTime date)
 		{
-			year=y;
+			int billingDay = AppSettings.BillingDate;
+
+			if (billingDay != 1 && date.Day >= billingDay)
+				date = date.AddMonths(1); // switch to next month
+
+			return new TalleNorPeriod(date.Year, date.Month);
 		}
 
-		// month
-		public int GetMonth()
+		public override string ToString()
 		{
-			return month;
+			return Name;
 		}
 
-		public void SetMonth(int m)
+		public int Year
 		{
-			month=m;
+			get
+			{
+				return m_Year;
+			}
+			set
+			{
+				m_Year = value;
+			}
+		}
+		public int Month
+		{
+			get
+			{
+				return m_Month;
+			}
+			set
+			{
+				m_Month = value;
+			}
 		}
 
-		// day
-		public int GetDay()
+		public void AddMonths(int months)
 		{
-			return day;
+			DateTime dt = new DateTime(Year, Month, 1, 0, 0, 0);
+			dt = dt.AddMonths(months);
+
+			Year = dt.Year;
+			Month = dt.Month;
 		}
 
-		public void SetDay(int d)
+		public bool ShortDescription
 		{
-			day=d;
+			get
+			{
+				return m_ShortDescription;
+			}
+			set
+			{
+				m_ShortDescription = value;
+			}
 		}
 
-		// hour
-		public int GetHour()
+		#region IComparer Member
+
+		public int Compare(object obj1, object obj2)
 		{
-			return hour;
+			TalleNorPeriod item1;
+			TalleNorPeriod item2;
+
+			item1 = (TalleNorPeriod)obj1;
+			item2 = (TalleNorPeriod)obj2;
+
+			int l1 = item1.Year * 12 + item1.Month;
+			int l2 = item2.Year * 12 + item2.Month;
+
+			return l1.CompareTo(l2) * sortOrder;
+	
 		}
 
-		public void SetHour(int h)
-		{
-			hour=h;
-		}
-
-		// minute
-		public int GetMinute()
-		{
-			return minute;
-		}
-
-		public void SetMinute(int m)
-		{
-			minute=m;
-		}
-
-		// second
-		public int GetSecond()
-		{
-			return second;
-		}
-
-		public void SetSecond(int s)
-		{
-			second=s;
-		}
 		#endregion
 	}
 }
