@@ -264,11 +264,11 @@ namespace tallenor
             {
                 if ((m_CurrentProfileID <= 0)&&(DbConn.CurrentProfilesDT!=null))
                 {
-                    long tmpID = DbConn.CurrentProfilesDT.CurrentID;
-                    if (tmpID < 0)
+                    long profileID = DbConn.CurrentProfilesDT.CurrentID;
+                    if (profileID < 0)
                     {
                         // es gibt keinen CurrendID
-                        tmpID = -1;
+                        profileID = -1;
                         int rowCount = DbConn.CurrentProfilesDT.RowCount;
                         if (rowCount > 0)
                         {
@@ -279,7 +279,7 @@ namespace tallenor
                                 currentDataRowView = DbConn.CurrentProfilesDT.DefaultView[i];
                                 if ((currentDataRowView != null) && ((bool)currentDataRowView["ISACTIVE"]))
                                 {
-                                    tmpID = (uint)currentDataRowView["ID"];
+                                    profileID = (uint)currentDataRowView["ID"];
                                     break;
                                 }
                             }
@@ -291,7 +291,7 @@ namespace tallenor
                             if (DbConn.CreateNewProfile(ref newProfileID, "Default Profile", true))
                             {
                                 m_CurrentProfileID = (uint)newProfileID;
-                                SwitchToProfile((uint)((m_CurrentProfileID < 0) ? 0 : (uint)m_CurrentProfileID));
+                                SwitchToProfile((m_CurrentProfileID < 0) ? 0 : (uint)m_CurrentProfileID);
                                 DateTime now = DateTime.Now;
                                 DbConn.tallenor_importPhoneLogIntoCallLog((uint)newProfileID, ImsiMCC, ImsiMNC, false /* replace */
                                                 , now.Month, now.Year);
@@ -299,10 +299,10 @@ namespace tallenor
                             }
                         }
                     }
-                    if (tmpID > 0)
+                    if (profileID > 0)
                     {
-                        m_CurrentProfileID = (uint)tmpID;
-                        SwitchToProfile((uint)((m_CurrentProfileID < 0) ? 0 : (uint)m_CurrentProfileID));
+                        m_CurrentProfileID = (uint)profileID;
+                        SwitchToProfile((m_CurrentProfileID < 0) ? 0 : (uint)m_CurrentProfileID);
                     }
                 }
                 if (m_CurrentProfileID < 0)
@@ -495,12 +495,11 @@ namespace tallenor
         {
             get
             {
-                IntPtr tmpInfo = IntPtr.Zero;
-                bool result = DbConn.tallenor_getSimIMSI(ref tmpInfo);
+                IntPtr pimsi = IntPtr.Zero;
+                bool result = DbConn.tallenor_getSimIMSI(ref pimsi);
                 if (result)
                 {
-                    string imsi = Marshal.PtrToStringUni(tmpInfo);
-                    return imsi;
+                    return Marshal.PtrToStringUni(pimsi);
                 }
                 else
                 {

@@ -237,8 +237,7 @@ namespace tallenor
             IntPtr output = IntPtr.Zero;
             tallenor_standardizeNumber(ref output, input);
             Memory.StringFree(input);
-            string StdNumber = Marshal.PtrToStringUni(output);
-            return (StdNumber);
+            return Marshal.PtrToStringUni(output);
         }
 
         public static bool existsMCCMNC(uint ProfileID, uint MCC, uint MNC, out bool exists) {
@@ -643,13 +642,13 @@ namespace tallenor
 
             existsMCCMNC(ProfileID, (uint)AppSettings.SimCardMCC, (uint)AppSettings.SimCardMNC, out exists);
             if (!exists) {
-                IntPtr lastStatementHdb = IntPtr.Zero;
-                lastStatementHdb = tallenor_open(ProfileID, DbConn.TABLEID_LOCNETWORK);
-                if (lastStatementHdb != DbConn.INVALID_HANDLE_VALUE) {
+                IntPtr hdb = IntPtr.Zero;
+                hdb = tallenor_open(ProfileID, DbConn.TABLEID_LOCNETWORK);
+                if (hdb != DbConn.INVALID_HANDLE_VALUE) {
                     added = AddMccMnc(
-                        lastStatementHdb, LocationID, AppSettings.SimCardMCC, AppSettings.SimCardMNC,
+                        hdb, LocationID, AppSettings.SimCardMCC, AppSettings.SimCardMNC,
                         AppSettings.OperatorName);
-                    tallenor_close(lastStatementHdb, DbConn.TABLEID_LOCNETWORK);
+                    tallenor_close(hdb, DbConn.TABLEID_LOCNETWORK);
                 }
             }
             else {
@@ -688,30 +687,30 @@ namespace tallenor
 
             uint DestID;
             bool success = true;
-            IntPtr lastStatementHdb = IntPtr.Zero;
-            lastStatementHdb = tallenor_open(ProfileID, DbConn.TABLEID_DESTINATION);
-            if (lastStatementHdb != DbConn.INVALID_HANDLE_VALUE)
+            IntPtr hdb = IntPtr.Zero;
+            hdb = tallenor_open(ProfileID, DbConn.TABLEID_DESTINATION);
+            if (hdb != DbConn.INVALID_HANDLE_VALUE)
             {
                 success &= AddDestination(
-                    lastStatementHdb, LocationID, "All Outgoing", LogDirectionType.directionOut, true, out DestIDAllOut);
+                    hdb, LocationID, "All Outgoing", LogDirectionType.directionOut, true, out DestIDAllOut);
                 success &= AddDestination(
-                    lastStatementHdb, LocationID, "Voicemail", LogDirectionType.directionOut, false,
+                    hdb, LocationID, "Voicemail", LogDirectionType.directionOut, false,
                     out DestID);
                 success &= AddDestination(
-                    lastStatementHdb, LocationID, "International", LogDirectionType.directionOut, false,
+                    hdb, LocationID, "International", LogDirectionType.directionOut, false,
                     out DestID);
                 success &= AddDestination(
-                    lastStatementHdb, LocationID, "Mobile", LogDirectionType.directionOut, false,
+                    hdb, LocationID, "Mobile", LogDirectionType.directionOut, false,
                     out DestIDMobile);
                 success &= AddDestination(
-                    lastStatementHdb, LocationID, "Landline", LogDirectionType.directionOut, false,
+                    hdb, LocationID, "Landline", LogDirectionType.directionOut, false,
                     out DestIDLandline);
                 //adding destination for incoming calls
                 success &= AddDestination(
-                    lastStatementHdb, LocationID, "All Incoming", LogDirectionType.directionIn, true,
+                    hdb, LocationID, "All Incoming", LogDirectionType.directionIn, true,
                     out DestIDAllIn);
 
-                tallenor_close(lastStatementHdb, DbConn.TABLEID_DESTINATION);
+                tallenor_close(hdb, DbConn.TABLEID_DESTINATION);
             }
             else
             {
@@ -719,17 +718,17 @@ namespace tallenor
             }
 
             //adding destination for data connections ( gsm/gprs )
-            lastStatementHdb = tallenor_open(ProfileID, DbConn.TABLEID_LOCDATA);
-            if (lastStatementHdb != DbConn.INVALID_HANDLE_VALUE)
+            hdb = tallenor_open(ProfileID, DbConn.TABLEID_LOCDATA);
+            if (hdb != DbConn.INVALID_HANDLE_VALUE)
             {
                 success &= AddDataConnection(
-                    lastStatementHdb, LocationID, "GSM-Modem",
+                    hdb, LocationID, "GSM-Modem",
                     DataConnectionType.connectionCSD, out DestIDGsmConn);
                 success &= AddDataConnection(
-                    lastStatementHdb, LocationID, "GPRS/UMTS",
+                    hdb, LocationID, "GPRS/UMTS",
                     DataConnectionType.connectionGPRS, out DestIDGprsConn);
 
-                tallenor_close(lastStatementHdb, DbConn.TABLEID_LOCDATA);
+                tallenor_close(hdb, DbConn.TABLEID_LOCDATA);
             }
             else
             {
@@ -768,7 +767,6 @@ namespace tallenor
             bool all_deleted = true;
             bool all_added = false;
             bool exists = false;
-            IntPtr lastStatementHdb = IntPtr.Zero;
 
             System.Data.DataRowView row = null;
             TalleNorNumberPatternDT tmpOutgoingNumberPatternDT;

@@ -217,13 +217,13 @@ namespace tallenor
 
 				if (valData is bool)
 				{
-					byte[] returnData;
+					byte[] boolData;
 					if ((bool) valData)
-						returnData = BitConverter.GetBytes((UInt32) 1);
+						boolData = BitConverter.GetBytes((UInt32) 1);
 					else
-						returnData = BitConverter.GetBytes((UInt32) 0);
+						boolData = BitConverter.GetBytes((UInt32) 0);
 
-					result = RegSetValueEx( hKey, lpValueName, 0, REG_DWORD, returnData, (uint) returnData.GetLength(0));
+					result = RegSetValueEx( hKey, lpValueName, 0, REG_DWORD, boolData, (uint) boolData.GetLength(0));
 					return;
 				}
 

@@ -54,7 +54,7 @@ namespace tallenor
 					TalleNorPeriod now = ByDate(DateTime.Now);
 
 
-					if (this.Year == (int)now.Year && this.Month == (int)now.Month)
+					if (this.Year == now.Year && this.Month == now.Month)
 					{
 						string cur = ResourcesUI.GetResourceString("TalleNorPeriod.Current");
 						if (ShortDescription)

@@ -7,7 +7,7 @@ namespace tallenor
 	/// </summary>
 	public class TallenorDateTime
 	{
-		#region cococonstants
+		#region constants
 		// time constants
 		public int firstYear=1970;
 		public int numberOfYears=128;

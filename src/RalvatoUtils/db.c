@@ -1,5 +1,5 @@
 /*
- * RalvatoUtils: CymeLin's own native library (RalvatoUtils.dll of src/tallenor/DbConn.cs). This file: the
+ * RalvatoUtils: CymeLin's own native library (RalvatoUtils.dll of src/DbConn.cs). This file: the
  * database, its tables and handles, and what the program asks of it (profiles, locations, destinations,
  * number lookup ...). device.c answers the app folder and the phone, calllog.c the call log.
  *

@@ -1,7 +1,7 @@
 /*
- * RalvatoUtils: CymeLin's own native library (RalvatoUtils.dll of src/tallenor/DbConn.cs, built as
+ * RalvatoUtils: CymeLin's own native library (RalvatoUtils.dll of src/DbConn.cs, built as
  * libRalvatoUtils.so beside CymeLin.exe). This header holds what its .c files share: the constants (their
- * values must match those DbConn's static constructor gives in src/tallenor/DbConn.Data.cs), the record
+ * values must match those DbConn's static constructor gives in src/DbConn.Data.cs), the record
  * structs mirroring src/Definitions.cs exactly (bool is a 4-byte BOOL, strings are UTF-16 pointers, enums
  * int32) and the table storage helpers of db.c (the storage format is described at the top of db.c).
  */
@@ -16,7 +16,7 @@ typedef uint16_t WCHAR;
 #define TRUE 1
 #define FALSE 0
 
-/* ---- constants shared with DbConn (must match src/tallenor/DbConn.Data.cs) ---- */
+/* ---- constants shared with DbConn (must match src/DbConn.Data.cs) ---- */
 enum { CHECKDB_SUCCESS, CHECKDB_ERRORVERSION, CHECKDB_ERRORSTRUCTURE };
 enum {
 	SORTBY_DATETIME_ASC, SORTBY_DATETIME_DESC, SORTBY_TYPE_DATETIME_ASC, SORTBY_TYPE_DATETIME_DESC,
