@@ -316,13 +316,13 @@ namespace tallenor
 				if (lblHeadCol[ColIdx]!=null)
 				{
 					// force change
-					if (sort==1)
+					if (sort==(int)SortDirection.ascending)
 					{
-						sort=2;
+						sort=(int)SortDirection.descending;
 					}
 					else
 					{
-						sort=1;
+						sort=(int)SortDirection.ascending;
 					}
 					lblHeadCol[ColIdx].SortOrder=sort;
 					// resort
@@ -965,13 +965,13 @@ namespace tallenor
 				{
 					lblHeadCol[i].SortOrder=0;
 				}
-				if ((lastorder==0)||(lastorder==1))
+				if ((lastorder==0)||(lastorder==(int)SortDirection.ascending))
 				{
-					lblHeadCol[ColIdx].SortOrder=2;
+					lblHeadCol[ColIdx].SortOrder=(int)SortDirection.descending;
 				}
 				else
 				{
-					lblHeadCol[ColIdx].SortOrder=1;
+					lblHeadCol[ColIdx].SortOrder=(int)SortDirection.ascending;
 				}
 				// now refresh
 				for (i=0;i<ColCount;i++)

@@ -90,9 +90,9 @@ namespace tallenor
 			g.FillRectangle(m_brBackground, 0, 0, Width, Height);
 
 			Bitmap arrow = null;
-			if (m_SortOrder == 1)
+			if (m_SortOrder == (int)SortDirection.ascending)
 				arrow = globals.SortArrowUp;
-			else if (m_SortOrder == 2)
+			else if (m_SortOrder == (int)SortDirection.descending)
 				arrow = globals.SortArrowDown;
 
 			int textWidth = Width - 2;

@@ -77,14 +77,14 @@ namespace tallenor
 		{
 			get
 			{
-				return (uint)(TotalActual);
+				return TotalActual;
 			}
 		}
 		public uint fEstimatedBill
 		{
 			get
 			{
-				return (uint)(TotalEstimated);
+				return TotalEstimated;
 			}
 		}
 		public uint fIncludedMin
@@ -186,9 +186,9 @@ namespace tallenor
 
 			CreateMemoryBitmap();
 			
-			int rowHeight = (int)(this.Height / 6);
+			int rowHeight = this.Height / 6;
 			int colSpace = 4;
-			int colWidth = (int)((this.Width - (5 * colSpace)) / 5);
+			int colWidth = (this.Width - (5 * colSpace)) / 5;
 
 			int col1Width = colWidth;
 			int col2Width = colWidth;
@@ -202,7 +202,7 @@ namespace tallenor
 			ptSize = OffGraphics.MeasureString("Gg", fontBold);
 			int yTextTopBlo = (int)((rowHeight - ptSize.Height) / 2);
 
-			Font fontN = new Font(fontB.Name, fontB.Size, FontStyle.Regular ); ;
+			Font fontN = new Font(fontB.Name, fontB.Size, FontStyle.Regular );
 			ptSize = OffGraphics.MeasureString("Gg", fontN);
 			int yTextTopNor = (int)((rowHeight - ptSize.Height) / 2);
 

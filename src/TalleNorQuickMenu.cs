@@ -354,7 +354,7 @@ namespace tallenor
 		private void lblHelp_Click(object sender, System.EventArgs e)
 		{
 			FrmTalleNorMain f = (FrmTalleNorMain)ParentForm;
-			TalleNorSubForm ss = (TalleNorSubForm)f.ActiveSubForm;
+			TalleNorSubForm ss = f.ActiveSubForm;
 			if (ss.hasHelp)
 			{
 				f.refFrmActiveHelp = f.ActiveSubForm;

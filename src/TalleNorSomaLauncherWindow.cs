@@ -220,10 +220,10 @@ namespace tallenor
 
 		public void StartSomaLauncher()
 		{
-			StringBuilder lMsg = new StringBuilder(MAX_PATH);
+			StringBuilder programFiles = new StringBuilder(MAX_PATH);
 
-			SHGetSpecialFolderPath(IntPtr.Zero, lMsg, CSIDL_PROGRAM_FILES, false);
-			string path = lMsg.ToString() + "\\SomaLauncher\\SomaLauncher.exe";
+			SHGetSpecialFolderPath(IntPtr.Zero, programFiles, CSIDL_PROGRAM_FILES, false);
+			string path = programFiles.ToString() + "\\SomaLauncher\\SomaLauncher.exe";
 			TalleNorProcess.Execute(path,"", true);
 		}
 
@@ -258,17 +258,15 @@ namespace tallenor
 		{
 			if(ContextHandle != IntPtr.Zero)
 			{
-				bool ok = false;
-				ushort lParam1 = (ushort) msg.Msg;
-				ushort lParam2 = (ushort) msg.WParam.ToInt32();
+				ushort uMsg = (ushort) msg.Msg;
+				ushort wParam = (ushort) msg.WParam.ToInt32();
 
-				int lParam3 = msg.LParam.ToInt32();
+				int lParam = msg.LParam.ToInt32();
 
-				int lphR = 0;
-				ok = ProcessSystemMessage(ContextHandle, msg.HWnd, lParam1, lParam2, lParam3, ref lphR);
-				if (ok)
+				int lResult = 0;
+				if (ProcessSystemMessage(ContextHandle, msg.HWnd, uMsg, wParam, lParam, ref lResult))
 				{
-					msg.Result = new System.IntPtr(lphR);
+					msg.Result = new System.IntPtr(lResult);
 				}
 			}
 		}

@@ -333,10 +333,10 @@ namespace tallenor
 				tw = w - (int)s.Width;
 				for (int i=0; i<text.Length;i++)
 				{
-					char bd = text[i];
-					s = g.MeasureString(ret.ToString() + bd.ToString(), f);
+					char c = text[i];
+					s = g.MeasureString(ret.ToString() + c.ToString(), f);
 					if((int)s.Width>tw) break;
-					ret.Append(bd);
+					ret.Append(c);
 				}
 				ret.Append(ells);
 			}

@@ -70,11 +70,10 @@ namespace tallenor
 
             // lines left and right below position of top round corners
             int Yo;
-            int y = 0;
             int X1 = 4;
             int X2 = this.Width - 5;
             int XX = this.Width - 1;
-            Yo = y;
+            Yo = 0;
             graphics.DrawLine(m_pButtonFrame, 0, Yo, X1, Yo);
             graphics.DrawLine(m_pButtonFrame, X2, Yo, XX, Yo);
 

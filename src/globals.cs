@@ -59,19 +59,19 @@ namespace tallenor
             int right = nLeft + nWidth;
             int bottom = nTop + nHeight;
 
-            IntPtr pen_win32 = IntPtr.Zero;
-            IntPtr brush_win32 = IntPtr.Zero;
+            IntPtr oldPen = IntPtr.Zero;
+            IntPtr oldBrush = IntPtr.Zero;
 
             IntPtr pen = CreatePen(0, 1, ColorTranslator.ToWin32(colorPen));
             IntPtr brush = CreateSolidBrush(ColorTranslator.ToWin32(colorBrush));
 
-            pen_win32 = SelectObject(hdc, pen);
-            brush_win32 = SelectObject(hdc, brush);
+            oldPen = SelectObject(hdc, pen);
+            oldBrush = SelectObject(hdc, brush);
 
             f = RoundRect(hdc, nLeft, nTop, right, bottom, nRadius, nRadius);
 
-            DeleteObject(SelectObject(hdc, brush_win32));
-            DeleteObject(SelectObject(hdc, pen_win32));
+            DeleteObject(SelectObject(hdc, oldBrush));
+            DeleteObject(SelectObject(hdc, oldPen));
 
             return f;
         }
@@ -907,8 +907,8 @@ namespace tallenor
 
         #endregion
 
-        // adds the billing periods from the one of the oldest call-log record to the current one (p2: newest first)
-        public static void addAllPeriodItems(ref ComboBox cbobx, bool p2)
+        // adds the billing periods from the one of the oldest call-log record to the current one
+        public static void addAllPeriodItems(ref ComboBox cbobx, bool newestFirst)
         {
             DateTime now = DateTime.Now;
             DateTime oldest = now;
@@ -924,7 +924,7 @@ namespace tallenor
             TalleNorPeriod last = TalleNorPeriod.ByDate(now);
             for (TalleNorPeriod per = TalleNorPeriod.ByDate(oldest); per.Compare(per, last) <= 0; per.AddMonths(1))
                 items.Add(new TalleNorPeriod(per.Year, per.Month));
-            items.Sort(new TalleNorPeriod(p2 ? TalleNorPeriod.SortOrder.DESC : TalleNorPeriod.SortOrder.ASC));
+            items.Sort(new TalleNorPeriod(newestFirst ? TalleNorPeriod.SortOrder.DESC : TalleNorPeriod.SortOrder.ASC));
             cbobx.Items.AddRange(items.ToArray());
         }
     }
