@@ -547,8 +547,10 @@ namespace tallenor
 		{
 			if (disposing)
 			{
-				AcdCommand.Dispose();
-				ScMode.Dispose();
+				if (AcdCommand != null)
+					AcdCommand.Dispose();
+				if (ScMode != null)
+					ScMode.Dispose();
 			}
 			base.Dispose(disposing);
 		}
